@@ -328,9 +328,8 @@ namespace Datas
             {
                 if (pi.PropertyType == typeof(ObscuredDouble))
                 {
-                    // The EndsWith check also matches skillAttack, because it ends in "attack"
-                    // with the same lowercase letters.
-                    if (pi.Name.EndsWith("attack") || pi.Name.EndsWith("hpMax"))
+                    // The case-blind EndsWith also matches skillAttack.
+                    if (pi.Name.EndsWith("attack", StringComparison.OrdinalIgnoreCase) || pi.Name.EndsWith("hpMax"))
                         Multiple(pi, other);
                     else
                         Add(pi, other);

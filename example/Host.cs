@@ -1,0 +1,248 @@
+// The example host: does for the game's scripts what Unity does (scenes, prefabs, the frame loop, taps), and no more.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Host
+{
+	public static GameServer.Server server;
+
+	/// <summary>
+	/// Settings, scenes and prefabs; starts the game server stand-in when no address is given.
+	/// </summary>
+	public static void Setup(string serverUrl = null, string deviceId = "debug-device", string userId = null, string email = null, string lang = "en")
+	{
+		if (serverUrl == null)
+		{
+			if (server == null) server = GameServer.Server.Start(0);
+			serverUrl = server.Url;
+		}
+		GameManager.serverUrl = serverUrl;
+		SystemInfo.deviceUniqueIdentifier = deviceId;
+		Social.standInUserId = userId;
+		Social.standInEmail = email;
+		Localization.Instance.localCode = lang;
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
+
+		SceneManager.Register("Intro", () => {
+			Build("Title", null, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
+			Build("Intro", null, new[] { typeof(Intro) });
+			Build("FadeInOutPanel", null, new[] { typeof(Image), typeof(FadeInOutPanel) });
+		});
+		SceneManager.Register("World", () => {
+			Build("Title", null, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
+			Build("FadeInOutPanel", null, new[] { typeof(Image), typeof(FadeInOutPanel) });
+		});
+		Prefab("Prefabs/UI/MFMsgBox", typeof(MFMsgBox));
+		Prefab("Prefabs/UI/Dim", typeof(Dim));
+		Prefab("Prefabs/LoadingPanel", typeof(LoadingPanel));
+	}
+
+	static void Prefab(string path, params Type[] components)
+	{
+		Build(path.Substring(path.LastIndexOf('/') + 1), null, components, g => Resources.Register(path, g));
+	}
+
+	/// <summary>
+	/// Stands in for a scene file: an object with these components, whose null serialized fields of engine
+	/// or UI types get a child object holding that component (strings get "", lists the count given);
+	/// init sets what the scene file would (e.g. a label's text), then the object is activated.
+	/// </summary>
+	public static GameObject Build(string name, Transform parent, Type[] components, Action<GameObject> init = null, Dictionary<string, int> listCounts = null)
+	{
+		GameObject gameObject = new GameObject(name);
+		gameObject.SetActive(false);
+		if (parent != null) gameObject.transform.SetParent(parent, false);
+		foreach (Type type in components) gameObject.AddComponent(type);
+		foreach (Component component in components.Select(t => gameObject.GetComponent(t)))
+		{
+			for (Type type = component.GetType(); type != null && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
+					if (field.FieldType == typeof(string) && field.GetValue(component) == null)
+						field.SetValue(component, string.Empty);
+					else if (field.GetValue(component) == null && IsEngineType(field.FieldType))
+						field.SetValue(component, Child(gameObject, field.Name, field.FieldType));
+					else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) && IsEngineType(field.FieldType.GetGenericArguments()[0]) && listCounts != null && listCounts.ContainsKey(field.Name))
+					{
+						IList list = (IList)(field.GetValue(component) ?? Activator.CreateInstance(field.FieldType));
+						for (int i = 0; i < listCounts[field.Name]; i++) list.Add(Child(gameObject, field.Name + i, field.FieldType.GetGenericArguments()[0]));
+						field.SetValue(component, list);
+					}
+				}
+			}
+		}
+		if (init != null) init(gameObject);
+		gameObject.SetActive(true);
+		return gameObject;
+	}
+
+	static bool IsEngineType(Type type)
+	{
+		return type.Assembly == typeof(GameObject).Assembly && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
+	}
+
+	static object Child(GameObject parent, string name, Type type)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		if (type == typeof(GameObject)) return child;
+		if (type == typeof(Transform)) return child.transform;
+		return child.AddComponent(type);
+	}
+
+	/// <summary>
+	/// One frame, after the requests in flight have answered (network time is not game time).
+	/// </summary>
+	public static void RunFrame()
+	{
+		Engine.WaitForNetwork(10000);
+		Engine.Step();
+	}
+
+	public static void RunSeconds(float seconds)
+	{
+		float end = Time.time + seconds;
+		int frames = 0;
+		while ((Time.time < end || Time.timeScale == 0 && frames < seconds / Engine.step) && !Application.quitRequested)
+		{
+			RunFrame();
+			frames++;
+		}
+	}
+
+	/// <summary>
+	/// Runs frames until the condition holds; false after the given game seconds.
+	/// </summary>
+	public static bool RunUntil(Func<bool> condition, float maxSeconds = 60)
+	{
+		for (int i = 0; i < maxSeconds / Engine.step; i++)
+		{
+			if (condition()) return true;
+			RunFrame();
+		}
+		return condition();
+	}
+
+	/// <summary>
+	/// The front-most (newest) active component of that type name.
+	/// </summary>
+	public static Component Find(string typeName)
+	{
+		Type type = FindType(typeName);
+		return type == null ? null : UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().OrderBy(c => c.GetInstanceID()).LastOrDefault();
+	}
+
+	static Type FindType(string name)
+	{
+		return AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine") || a == typeof(Component).Assembly)
+			.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsGenericTypeDefinition);
+	}
+
+	/// <summary>
+	/// One typed line, as a player does it; returns what it prints.
+	/// </summary>
+	public static string Execute(string line)
+	{
+		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return string.Empty;
+		switch (words[0])
+		{
+			case "tap": return Tap(words[1], words[2], words.Skip(3).ToArray());
+			case "set": return Set(words[1], words[2], string.Join(" ", words.Skip(3)));
+			case "key":
+				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+				RunFrame();
+				return string.Empty;
+			case "wait":
+				RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+				return string.Empty;
+			case "show": return Show();
+			default: return "unknown command: " + words[0];
+		}
+	}
+
+	static string Tap(string typeName, string methodName, string[] args)
+	{
+		Type type = FindType(typeName);
+		MethodInfo method = type?.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+			.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional && p.ParameterType != typeof(Transform) && !typeof(Delegate).IsAssignableFrom(p.ParameterType)) <= args.Length);
+		if (method == null) return "no method " + typeName + "." + methodName;
+		Component target = method.IsStatic ? null : Find(typeName);
+		if (!method.IsStatic && target == null) return "no active " + typeName;
+		ParameterInfo[] parameters = method.GetParameters();
+		object[] values = new object[parameters.Length];
+		int next = 0;
+		for (int i = 0; i < parameters.Length; i++)
+		{
+			Type p = parameters[i].ParameterType;
+			if (typeof(Delegate).IsAssignableFrom(p))
+				values[i] = Delegate.CreateDelegate(p, typeof(Host).GetMethod(nameof(ActionRan), BindingFlags.Static | BindingFlags.NonPublic));
+			else if (p == typeof(Transform) && (next >= args.Length || !args[next].StartsWith("obj:")))
+				values[i] = target.transform;
+			else if (next < args.Length)
+				values[i] = Convert(args[next++], p);
+			else
+				values[i] = parameters[i].DefaultValue;
+		}
+		object result = method.Invoke(target, values);
+		RunFrame();
+		return result == null ? string.Empty : result.ToString();
+	}
+
+	static void ActionRan()
+	{
+		Debug.Log("(action ran)");
+	}
+
+	static string Set(string typeName, string memberName, string value)
+	{
+		Component target = Find(typeName);
+		if (target == null) return "no active " + typeName;
+		PropertyInfo property = target.GetType().GetProperty(memberName);
+		if (property != null) property.SetValue(target, Convert(value, property.PropertyType));
+		else target.GetType().GetField(memberName).SetValue(target, Convert(value, target.GetType().GetField(memberName).FieldType));
+		RunFrame();
+		return string.Empty;
+	}
+
+	/// <summary>
+	/// Numbers, text, true/false, enum names, and obj:Name for the transform of the active object of that name.
+	/// </summary>
+	static object Convert(string arg, Type type)
+	{
+		if (arg.StartsWith("obj:"))
+			return UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Last(t => t.name == arg.Substring(4));
+		if (type.IsEnum) return Enum.Parse(type, arg);
+		if (type == typeof(object) || type == typeof(string)) return arg;
+		return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
+	/// Every active Text with its path, open message boxes first.
+	/// </summary>
+	public static string Show()
+	{
+		var lines = new List<string>();
+		foreach (MFMsgBox box in UnityEngine.Object.FindObjectsOfType(typeof(MFMsgBox)))
+			lines.Add("[box] " + box.titleText.text + " | " + box.messageText.text + " [" + box.okText.text + "]" + (box.cancelText.gameObject.activeSelf ? " [" + box.cancelText.text + "]" : string.Empty));
+		foreach (Text text in UnityEngine.Object.FindObjectsOfType(typeof(Text)))
+			if (text.GetComponentInParent<MFMsgBox>() == null)
+				lines.Add(PathOf(text.transform) + ": " + text.text);
+		return string.Join("\n", lines);
+	}
+
+	static string PathOf(Transform transform)
+	{
+		return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
+	}
+}

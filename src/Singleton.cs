@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the T already in the scene, or creates one on its own object that lives across scene loads.
+/// </summary>
+public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	private static T _instance;
+
+	public static T Instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = (T)FindObjectOfType(typeof(T));
+				if (_instance == null)
+				{
+					GameObject singleton = new GameObject(typeof(T).Name);
+					_instance = singleton.AddComponent<T>();
+					DontDestroyOnLoad(singleton);
+				}
+			}
+			return _instance;
+		}
+	}
+}
