@@ -32,13 +32,15 @@ public static class Host
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
 
 		SceneManager.Register("Intro", () => {
-			Build("Title", null, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
-			Build("Intro", null, new[] { typeof(Intro) });
-			Build("FadeInOutPanel", null, new[] { typeof(Image), typeof(FadeInOutPanel) });
+			Transform canvas = Build("Canvas", null, new Type[0]).transform;
+			Build("Title", canvas, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
+			Build("Intro", canvas, new[] { typeof(Intro) });
+			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
 		});
 		SceneManager.Register("World", () => {
-			Build("Title", null, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
-			Build("FadeInOutPanel", null, new[] { typeof(Image), typeof(FadeInOutPanel) });
+			Transform canvas = Build("Canvas", null, new Type[0]).transform;
+			Build("Title", canvas, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
+			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
 		});
 		Prefab("Prefabs/UI/MFMsgBox", typeof(MFMsgBox));
 		Prefab("Prefabs/UI/Dim", typeof(Dim));
@@ -194,7 +196,15 @@ public static class Host
 			else
 				values[i] = parameters[i].DefaultValue;
 		}
-		object result = method.Invoke(target, values);
+		object result;
+		try
+		{
+			result = method.Invoke(target, values);
+		}
+		catch (TargetInvocationException e)
+		{
+			result = "[Exception] " + e.InnerException.Message;
+		}
 		RunFrame();
 		return result == null ? string.Empty : result.ToString();
 	}
