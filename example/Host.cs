@@ -38,13 +38,29 @@ public static class Host
 			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
 		});
 		SceneManager.Register("World", () => {
-			Transform canvas = Build("Canvas", null, new Type[0]).transform;
+			Build("Main Camera", null, new[] { typeof(Camera) });
+			Build("WorldCanvas", Build("WorldCanvasScaler", null, new[] { typeof(CanvasScaler) }).transform, new[] { typeof(Canvas), typeof(WorldCanvas) },
+				g => { foreach (string layer in new[] { "BackUI", "MiddleUI", "FrontUI" }) Build(layer, g.transform, new Type[0]); });
+			Build("BattleField", null, new[] { typeof(BattleField) });
+			Build("ResourceManager", null, new[] { typeof(ResourceManager) });
+			Transform canvas = Build("Canvas", null, new[] { typeof(UICanvas) }).transform;
 			Build("Title", canvas, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
+			Build("TopPanel", canvas, new[] { typeof(TopPanel) });
+			Build("BottomPanel", canvas, new[] { typeof(BottomPanel) });
+			Build("DebugPanel", canvas, new[] { typeof(DebugPanel) }, g => {
+				DebugPanel panel = g.GetComponent<DebugPanel>();
+				panel.autoStatToggle.onValueChanged.AddListener(on => panel.ChangedAutoStat());
+				panel.debugToggle.onValueChanged.AddListener(on => panel.ChangedDebugMode());
+			});
 			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
+			Build("WorldManager", null, new[] { typeof(WorldManager) });
 		});
 		Prefab("Prefabs/UI/MFMsgBox", typeof(MFMsgBox));
 		Prefab("Prefabs/UI/Dim", typeof(Dim));
 		Prefab("Prefabs/LoadingPanel", typeof(LoadingPanel));
+		Prefab("Prefabs/UI/EquipCard", typeof(EquipCard));
+		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText) })
+			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g));
 	}
 
 	static void Prefab(string path, params Type[] components)
@@ -88,9 +104,13 @@ public static class Host
 		return gameObject;
 	}
 
+	/// <summary>
+	/// Engine types, and UI components (UIBehaviour) such as text effects.
+	/// </summary>
 	static bool IsEngineType(Type type)
 	{
-		return type.Assembly == typeof(GameObject).Assembly && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
+		return type.Assembly == typeof(GameObject).Assembly && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			|| typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(type);
 	}
 
 	static object Child(GameObject parent, string name, Type type)
@@ -219,17 +239,27 @@ public static class Host
 		Component target = Find(typeName);
 		if (target == null) return "no active " + typeName;
 		PropertyInfo property = target.GetType().GetProperty(memberName);
-		if (property != null) property.SetValue(target, Convert(value, property.PropertyType));
-		else target.GetType().GetField(memberName).SetValue(target, Convert(value, target.GetType().GetField(memberName).FieldType));
+		FieldInfo field = target.GetType().GetField(memberName);
+		object member = property != null ? property.GetValue(target) : field.GetValue(target);
+		if (member is InputField input) input.text = value;
+		else if (member is Toggle toggle) toggle.isOn = bool.Parse(value);
+		else if (property != null) property.SetValue(target, Convert(value, property.PropertyType));
+		else field.SetValue(target, Convert(value, field.FieldType));
 		RunFrame();
 		return string.Empty;
 	}
 
 	/// <summary>
-	/// Numbers, text, true/false, enum names, and obj:Name for the transform of the active object of that name.
+	/// Numbers, text, true/false, enum names, obj:Name for the transform of the active object of that name,
+	/// hero:N, enemy:N (the N-th monster on the battle field) and stage:N.
 	/// </summary>
 	static object Convert(string arg, Type type)
 	{
+		int index;
+		int.TryParse(arg.Substring(arg.IndexOf(':') + 1), out index);
+		if (arg.StartsWith("hero:")) return Datas.Player.main.heroes[index];
+		if (arg.StartsWith("enemy:")) return SceneSingleton<BattleField>.Instance.rightSideSprites[index].creature;
+		if (arg.StartsWith("stage:")) return Datas.Player.main.GetStage(index);
 		if (arg.StartsWith("obj:"))
 			return UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Last(t => t.name == arg.Substring(4));
 		if (type.IsEnum) return Enum.Parse(type, arg);

@@ -20,6 +20,18 @@ public class DamageText : MonoBehaviour {
 	public Gradient gradient;
 	public Text text;
 
+	/// <summary>
+	/// A damage text from the pool, over the world canvas, for one hit on the creature.
+	/// </summary>
+	public static DamageText Show(Creature creature, double damage, bool isCritical) {
+		GameObject textObject = PoolingSystem.Instance.InstantiateAPS("DamageText");
+		textObject.transform.SetParent(SceneSingleton<WorldCanvas>.Instance.frontUI, false);
+		textObject.SetActive(true);
+		DamageText damageText = textObject.GetComponent<DamageText>();
+		damageText.StartAnimation(creature, damage, isCritical);
+		return damageText;
+	}
+
 	public void StartAnimation(string textString, Color color, float speed, float scale, bool isCritical) {
 		transform.localScale = new Vector3(scale, scale, 1);
 		animator.speed = speed;

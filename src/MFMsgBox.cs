@@ -25,6 +25,11 @@ public class MFMsgBox : MonoBehaviour
 		box.cancelText.gameObject.SetActive(cancelText != null);
 	}
 
+	public static void ShowOkCancel(string message, string title, Action<bool> onClose)
+	{
+		Show(message, title, onClose, Localization.Format("확인"), Localization.Format("취소"));
+	}
+
 	public void OnOk()
 	{
 		Close(true);

@@ -23,7 +23,7 @@ public class LoginTests
 		Assert.Equal("s1", (string)account.server);
 		Assert.Equal("s1", MFHttpManager.Instance.commonHeaders["server"]);
 		Assert.Equal("", (string)account.socialId);
-		Assert.Equal("Start game", ((Text)Host.Find("Text")).text);
+		Assert.Equal("Start game", Host.Find("LocalText").GetComponent<Text>().text);
 		Assert.NotNull(Datas.UpgradeBase.GetBase("HeroAtkStat"));
 		Assert.NotNull(Datas.CreatureBase.GetBase("H001"));
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Datas
 {
@@ -12,6 +13,7 @@ namespace Datas
 		static Dictionary<string, T> bases = new Dictionary<string, T>();
 
 		public string code;
+		public string name;
 
 		public static void SetBases(T[] rows)
 		{
@@ -29,10 +31,56 @@ namespace Datas
 			bases.TryGetValue(code, out row);
 			return row;
 		}
+
+		public static IEnumerable<T> GetBases()
+		{
+			return bases.Values;
+		}
 	}
 
+	/// <summary>
+	/// A row of levels: the value at level L is value + valueGap * L, and the price of level L is
+	/// price * priceRate^L, paid in jewelType.
+	/// </summary>
 	[Serializable]
-	public class UpgradeBase : BaseTable<UpgradeBase> { }
+	public class UpgradeBase : BaseTable<UpgradeBase>
+	{
+		public int maxLevel;
+		public Jewel.Type jewelType;
+		public double value;
+		public double valueGap;
+		public double customValue;
+		public double price;
+		public double priceRate;
+		/// <summary>
+		/// Used instead of the player's level when it is 0 or more, so a copy can be priced on its own.
+		/// </summary>
+		public int individualLevel = -1;
+
+		[JsonFx.Json.JsonIgnore]
+		public int currentLevel
+		{
+			get
+			{
+				int level = 0;
+				if (individualLevel >= 0) return individualLevel;
+				Player.main.upgradeLevels.TryGetValue(code, out level);
+				return level;
+			}
+		}
+
+		/// <summary>
+		/// The price of count levels from level on; -1 means the current level.
+		/// </summary>
+		public double GetLvUpPrice(int level, int count = 1)
+		{
+			if (level == -1) level = currentLevel;
+			double sum = 0;
+			for (int i = 0; i < count; i++)
+				sum += price * Math.Pow(priceRate, level + i);
+			return sum;
+		}
+	}
 
 	[Serializable]
 	public class SkillBase : BaseTable<SkillBase>
@@ -43,7 +91,15 @@ namespace Datas
 	[Serializable]
 	public class EquipBase : BaseTable<EquipBase>
 	{
+		public enum Type { Skin, Wpn, Arm, Acc, Pet }
 		static readonly string[] gradeTitles = { "일반", "고급", "희귀", "영웅", "전설", "신화" };
+
+		public Type type;
+		public int grade;
+		public string levelUpCode;
+
+		[JsonFx.Json.JsonIgnore]
+		public UpgradeBase levelUpUpgradeBase { get { return UpgradeBase.GetBase(levelUpCode); } }
 
 		/// <summary>
 		/// The title of grade 1-6.
@@ -52,10 +108,32 @@ namespace Datas
 		{
 			return Localization.Format(gradeTitles[grade - 1]);
 		}
+
+		/// <summary>
+		/// A random row of that grade among the given types.
+		/// </summary>
+		public static EquipBase GetRandomEquipBase(int grade, List<Type> types)
+		{
+			List<EquipBase> rows = GetBases().Where(b => b.grade == grade && types.Contains(b.type)).ToList();
+			return rows[UnityEngine.Random.Range(0, rows.Count)];
+		}
 	}
 
 	[Serializable]
-	public class CreatureBase : BaseTable<CreatureBase> { }
+	public class CreatureBase : BaseTable<CreatureBase>
+	{
+		/// <summary>
+		/// "Hero" or "Monster".
+		/// </summary>
+		public string type;
+		public double hpMax;
+		public bool isBoss;
+
+		public static string MonsterCodeFromIntCode(int intCode)
+		{
+			return "M" + intCode.ToString("000");
+		}
+	}
 
 	[Serializable]
 	public class NameBase : BaseTable<NameBase> { }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using JsonFx.Json;
@@ -15,11 +16,7 @@ namespace Datas
 		{
 			try
 			{
-				string json = Security.AES_decrypt(File.ReadAllText(Path.Combine(Application.persistentDataPath, fileName)), key);
-				var settings = new JsonReaderSettings();
-				settings.TypeHintName = "__type";
-				settings.AddTypeConverter(new CustomConverter());
-				return new JsonReader(json, settings).Deserialize<T>();
+				return FromJson<T>(Security.AES_decrypt(File.ReadAllText(Path.Combine(Application.persistentDataPath, fileName)), key));
 			}
 			catch (Exception)
 			{
@@ -32,13 +29,62 @@ namespace Datas
 		/// </summary>
 		public static void SaveJson(string fileName, object data, string key)
 		{
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, fileName), Security.AES_encrypt(ToJson(data), key));
+		}
+
+		/// <summary>
+		/// JSON with "__type" hints; the obscured types as plain values.
+		/// </summary>
+		public static string ToJson(object data)
+		{
 			var settings = new JsonWriterSettings();
 			settings.TypeHintName = "__type";
 			settings.AddTypeConverter(new CustomConverter());
 			var json = new StringBuilder();
 			new JsonWriter(json, settings).Write(data);
-			Directory.CreateDirectory(Application.persistentDataPath);
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, fileName), Security.AES_encrypt(json.ToString(), key));
+			return json.ToString();
+		}
+
+		public static T FromJson<T>(string json)
+		{
+			var settings = new JsonReaderSettings();
+			settings.TypeHintName = "__type";
+			settings.AddTypeConverter(new CustomConverter());
+			return new JsonReader(json, settings).Deserialize<T>();
+		}
+
+		/// <summary>
+		/// Sends Player.main to the server, which keeps it as the account's save data.
+		/// </summary>
+		public void SaveWithServer()
+		{
+			MFHttpManager.Instance.Request(GameManager.GetServerUrl() + "set_save_data.php", SaveParameters(), (NetworkData networkData) => { });
+		}
+
+		/// <summary>
+		/// apply runs once, then the save is sent; a failed save offers a retry and sends again, and
+		/// afterSaved runs once the save succeeded.
+		/// </summary>
+		public void SaveWithServerRetry(Action apply, Action afterSaved)
+		{
+			apply();
+			SendSave(afterSaved);
+		}
+
+		void SendSave(Action afterSaved)
+		{
+			MFHttpManager.Instance.Request(GameManager.GetServerUrl() + "set_save_data.php", SaveParameters(), (NetworkData networkData) => {
+				if (networkData.errorCode == 0)
+					afterSaved();
+				else
+					GameManager.Instance.ShowNetworkRetryPopup(() => { SendSave(afterSaved); });
+			}, false);
+		}
+
+		static Dictionary<string, object> SaveParameters()
+		{
+			return new Dictionary<string, object>() { { "saveData", ToJson(Player.main) } };
 		}
 	}
 }

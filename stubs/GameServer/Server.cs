@@ -53,6 +53,7 @@ namespace GameServer
 				["get_game_datas.php"] = r => (JsonObject)data["tables"].DeepClone(),
 				["login_v2.php"] = Login,
 				["set_email.php"] = r => { Account(r)["email"] = Str(r.body["email"]); return new JsonObject(); },
+				["set_save_data.php"] = r => { Account(r)["saveData"] = Str(r.body["saveData"]); return new JsonObject(); },
 			};
 		}
 

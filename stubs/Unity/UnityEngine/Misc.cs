@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Debug, value types, assets, attributes, PlayerPrefs, SystemInfo and Application.
+// Stand-in for the Unity engine: Debug, value types, Random, Mathf, assets, Animator, Camera, Screen, attributes, PlayerPrefs, SystemInfo, Application and empty imported namespaces.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -71,9 +71,60 @@ namespace UnityEngine
         public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
     }
 
+    public static class Random
+    {
+        static System.Random rng = new System.Random();
+        // Host API: a fixed seed makes a run repeatable.
+        public static void InitState(int seed) => rng = new System.Random(seed);
+        public static float value => (float)rng.NextDouble();
+        public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
+        public static float Range(float min, float max) => min + (max - min) * (float)rng.NextDouble();
+    }
+
+    public static class Mathf
+    {
+        public static float Round(float f) => (float)Math.Round(f);
+        public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int value) => Math.Abs(value);
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
+    }
+
     public class Sprite : Object { }
     public class AudioClip : Object { }
     public class Event { }
+
+    // No animation: the speed is kept and the last trigger recorded (lastTrigger is stand-in only).
+    public class Animator : Behaviour
+    {
+        float m_Speed = 1f;
+        public float speed { get => m_Speed; set => m_Speed = value; }
+        public string lastTrigger { get; private set; }
+        public void SetTrigger(string name) => lastTrigger = name;
+    }
+
+    public class Camera : Behaviour
+    {
+        // The first active, enabled camera in the scene; null if none.
+        public static Camera main
+        {
+            get { foreach (Camera c in Find(typeof(Camera), false)) if (c.enabled) return c; return null; }
+        }
+        // A fixed 100 pixels per world unit, the world origin at the screen's centre.
+        public Vector3 WorldToScreenPoint(Vector3 position) =>
+            new Vector3(position.x * 100f + Screen.width / 2f, position.y * 100f + Screen.height / 2f, position.z);
+    }
+
+    // Host settings: a portrait phone by default.
+    public static class Screen
+    {
+        public static int width { get; set; } = 720;
+        public static int height { get; set; } = 1280;
+    }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
@@ -131,7 +182,11 @@ namespace UnityEngine
     }
 }
 
-namespace sp
-{
-    internal static class NamespaceMarker { }
-}
+// Namespaces that the scripts import without using anything from them.
+namespace sp { internal static class NamespaceMarker { } }
+namespace Spine.Unity { internal static class NamespaceMarker { } }
+namespace MilkShake { internal static class NamespaceMarker { } }
+namespace Encrypt { internal static class NamespaceMarker { } }
+namespace MFGame { internal static class NamespaceMarker { } }
+namespace Utils { internal static class NamespaceMarker { } }
+namespace UnityEngine.Profiling { internal static class NamespaceMarker { } }

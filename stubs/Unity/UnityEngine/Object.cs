@@ -37,6 +37,10 @@ namespace UnityEngine
             return copy;
         }
 
+        // Engine-internal (PoolingSystem): the clone's root is inactive, so nothing in it wakes until it is activated.
+        internal static GameObject InstantiateInactive(GameObject original) =>
+            Cloner.Clone(original, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), false);
+
         // Deferred: processed by Engine.Step after the coroutines of the current (or next) frame.
         public static void Destroy(Object obj)
         {
@@ -292,13 +296,13 @@ namespace UnityEngine
             { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform) };
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static GameObject Clone(GameObject src, Dictionary<object, object> map)
+        internal static GameObject Clone(GameObject src, Dictionary<object, object> map, bool? active = null)
         {
             var root = Build(src, null, map);
             foreach (var pair in map)
                 if (pair.Key is Component a && !(a is Transform)) CopyFields(a, (Component)pair.Value, map);
             root.name = src.name + "(Clone)";
-            root.self = src.self;
+            root.self = active ?? src.self;
             GameObject.Propagate(root);
             return root;
         }

@@ -83,6 +83,21 @@ namespace UnityEngine
         public void SetAlpha(float alpha) => this.alpha = alpha;
         public float GetAlpha() => alpha;
     }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public class Canvas : Behaviour
+    {
+        RenderMode m_RenderMode;
+        public RenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        float m_Alpha = 1f;
+        public float alpha { get => m_Alpha; set => m_Alpha = Math.Clamp(value, 0f, 1f); }
+    }
 }
 
 namespace UnityEngine.UI
@@ -162,5 +177,58 @@ namespace UnityEngine.UI
         {
             if (IsActive() && IsInteractable()) m_OnClick.Invoke();
         }
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool m_IsOn;
+
+        // A different value calls onValueChanged with it; the same value does nothing.
+        public bool isOn
+        {
+            get => m_IsOn;
+            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        string m_Text = "";
+        [NonSerialized] bool m_Focused;
+
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
+        // Focused from ActivateInputField or Select until DeactivateInputField.
+        public bool isFocused => m_Focused;
+        public void ActivateInputField() => m_Focused = true;
+        public void DeactivateInputField() => m_Focused = false;
+        public override void Select() { base.Select(); m_Focused = true; }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        RectTransform m_Content;
+        Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+        public RectTransform content { get => m_Content; set => m_Content = value; }
+        public Vector2 normalizedPosition { get => m_NormalizedPosition; set => m_NormalizedPosition = value; }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        Vector2 m_ReferenceResolution = new Vector2(720f, 1280f);
+        public Vector2 referenceResolution { get => m_ReferenceResolution; set => m_ReferenceResolution = value; }
+    }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        TextAnchor m_ChildAlignment;
+        public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
+    }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        int m_ConstraintCount = 2;
+        public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Math.Max(1, value); }
     }
 }

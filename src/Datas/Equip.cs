@@ -1,0 +1,33 @@
+using System;
+
+namespace Datas
+{
+	[Serializable]
+	public class Equip : MFData
+	{
+		public string code;
+		public int level;
+		public int stage;
+		public string log;
+		public bool isOpen;
+		public Ability.PointType pointType;
+
+		[JsonFx.Json.JsonIgnore]
+		public EquipBase equipBase { get { return EquipBase.GetBase(code); } }
+
+		public Equip() { }
+
+		/// <summary>
+		/// A new piece found at the given stage; isOpen false leaves it unopened.
+		/// </summary>
+		public Equip(EquipBase equipBase, int level = 0, int stage = 0, string log = "", bool isOpen = false, Ability.PointType pointType = Ability.PointType.None)
+		{
+			code = equipBase.code;
+			this.level = level;
+			this.stage = stage;
+			this.log = log;
+			this.isOpen = isOpen;
+			this.pointType = pointType;
+		}
+	}
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Datas
+{
+	/// <summary>
+	/// The player's saved state. The events are static delegate fields with empty defaults, so they
+	/// can be raised from anywhere without a null check.
+	/// </summary>
+	[Serializable]
+	public class Player : MFData
+	{
+		public static Player main;
+
+		public static Action<CreatureSprite> DieOrLiveCreatureEvent = delegate { };
+		public static Action<Stage> ArrivedStageEvent = delegate { };
+		public static Action<Stage> VictoryStageEvent = delegate { };
+		public static Action<Stage> DefeatStageEvent = delegate { };
+		public static Action<Stage> RewardedStageEvent = delegate { };
+
+		public List<Creature> heroes = new List<Creature>();
+		public Dictionary<string, double> jewels = new Dictionary<string, double>();
+		public Dictionary<string, int> materials = new Dictionary<string, int>();
+		/// <summary>
+		/// The player's level of each UpgradeBase code (stats, quests); a missing code is level 0.
+		/// </summary>
+		public Dictionary<string, int> upgradeLevels = new Dictionary<string, int>();
+		public Dictionary<string, double> questValues = new Dictionary<string, double>();
+		public int currentStage = 1;
+		public int topClearStage;
+		public DateTime previousDateTime;
+		public DateTime weekDungeonDateTime;
+		public List<string> weekDungeonRewards = new List<string>();
+		public int weekDungeonTry;
+
+		[JsonFx.Json.JsonIgnore]
+		public double gold { get { return GetJewel(Jewel.Type.Gold); } }
+
+		/// <summary>
+		/// A new player: every hero of the tables, the first three in battle.
+		/// </summary>
+		public static Player NewPlayer()
+		{
+			Player player = new Player();
+			foreach (CreatureBase creatureBase in CreatureBase.GetBases().Where(b => b.type == "Hero"))
+			{
+				Creature hero = new Creature(creatureBase.code, Creature.Side.Left);
+				hero.id = player.heroes.Count + 1;
+				hero.type = player.heroes.Count < 3 ? Creature.Type.Battle : Creature.Type.Rest;
+				player.heroes.Add(hero);
+			}
+			player.previousDateTime = MFHttpManager.ServerNow;
+			return player;
+		}
+
+		public List<Creature> GetHeroes(Creature.Type type)
+		{
+			return heroes.FindAll(hero => hero.type == type);
+		}
+
+		public double GetJewel(Jewel.Type type)
+		{
+			double count;
+			jewels.TryGetValue(type.ToString(), out count);
+			return count;
+		}
+
+		/// <summary>
+		/// code names the jewel's source (a reward's code) and reason why it was given, for the log;
+		/// isSave saves to the server after adding.
+		/// </summary>
+		public void AddJewel(double count, Jewel.Type type, string code = "", string reason = "", bool isSave = false)
+		{
+			jewels[type.ToString()] = GetJewel(type) + count;
+			if (isSave) DataManager.Instance.SaveWithServer();
+		}
+
+		/// <summary>
+		/// Sets every jewel to the same count.
+		/// </summary>
+		public void ResetJewel(int count)
+		{
+			foreach (Jewel.Type type in Enum.GetValues(typeof(Jewel.Type)))
+				jewels[type.ToString()] = count;
+		}
+
+		public void AddMaterial(string code, int count, string reason = "")
+		{
+			int have;
+			materials.TryGetValue(code, out have);
+			materials[code] = have + count;
+		}
+
+		/// <summary>
+		/// Expedition stage of this level: three servants and a boss from the monster table, and gold.
+		/// </summary>
+		public Stage GetStage(int level)
+		{
+			List<CreatureBase> servants = CreatureBase.GetBases().Where(b => b.type == "Monster" && !b.isBoss).ToList();
+			List<CreatureBase> bosses = CreatureBase.GetBases().Where(b => b.type == "Monster" && b.isBoss).ToList();
+			Stage stage = new Stage() { stageType = Stage.StageType.Expedition, level = level };
+			for (int i = 0; i < 3; i++) stage.servantCodes.Add(servants[level % servants.Count].code);
+			stage.bossCodes.Add(bosses[level % bosses.Count].code);
+			stage.rewardTreasures.Add(new Jewel(Jewel.Type.Gold, level * 10, "Stage"));
+			return stage;
+		}
+
+		/// <summary>
+		/// After midnight (server time, UTC) the daily quests start over, and after the start of a week
+		/// (Sunday) the weekly ones: their progress and levels. Then previousDateTime becomes now.
+		/// </summary>
+		public void CheckForResetTimeContents()
+		{
+			DateTime now = MFHttpManager.ServerNow;
+			if (previousDateTime < now.Date) ResetQuests("QuestDay");
+			if (previousDateTime < now.Date.AddDays(-(int)now.DayOfWeek)) ResetQuests("QuestWeek");
+			previousDateTime = now;
+		}
+
+		void ResetQuests(string prefix)
+		{
+			foreach (string code in questValues.Keys.Where(c => c.StartsWith(prefix)).ToList()) questValues.Remove(code);
+			foreach (string code in upgradeLevels.Keys.Where(c => c.StartsWith(prefix)).ToList()) upgradeLevels.Remove(code);
+		}
+	}
+}
