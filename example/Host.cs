@@ -46,6 +46,16 @@ public static class Host
 			Transform canvas = Build("Canvas", null, new[] { typeof(UICanvas) }).transform;
 			Build("Title", canvas, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
 			Build("TopPanel", canvas, new[] { typeof(TopPanel) });
+			Build("TreasureBar", canvas, new[] { typeof(TreasureBar) });
+			Build("DungeonList", canvas, new[] { typeof(DungeonList) }, g => {
+				ToggleGroup group = g.AddComponent<ToggleGroup>();
+				foreach (UITab tab in g.GetComponent<DungeonList>().tabs) tab.group = group;
+				g.GetComponent<DungeonList>().tabs[0].isOn = true;
+			}, new Dictionary<string, int>() { { "tabs", 3 } });
+			Build("DungeonDetailPanel", canvas, new[] { typeof(DungeonDetailPanel) }, null, new Dictionary<string, int>() { { "heroItems", 5 } }, false);
+			Build("GradeBoxPanel", canvas, new[] { typeof(GradeBoxPanel) }, null, null, false);
+			Build("SimpleInfoPopup", canvas, new[] { typeof(SimpleInfoPopup) }, null, null, false);
+			Build("BotBlockPanel", canvas, new[] { typeof(BotBlockPanel) }, null, null, false);
 			Build("BottomPanel", canvas, new[] { typeof(BottomPanel) });
 			Build("DebugPanel", canvas, new[] { typeof(DebugPanel) }, g => {
 				DebugPanel panel = g.GetComponent<DebugPanel>();
@@ -59,8 +69,8 @@ public static class Host
 		Prefab("Prefabs/UI/Dim", typeof(Dim));
 		Prefab("Prefabs/LoadingPanel", typeof(LoadingPanel));
 		Prefab("Prefabs/UI/EquipCard", typeof(EquipCard));
-		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText) })
-			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g));
+		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem) })
+			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g), new Dictionary<string, int>() { { "skillImages", 3 } });
 	}
 
 	static void Prefab(string path, params Type[] components)
@@ -69,11 +79,11 @@ public static class Host
 	}
 
 	/// <summary>
-	/// Stands in for a scene file: an object with these components, whose null serialized fields of engine
-	/// or UI types get a child object holding that component (strings get "", lists the count given);
+	/// Stands in for a scene file: an object with these components, whose null serialized fields of a
+	/// component type get a child object holding that component (strings get "", lists the count given);
 	/// init sets what the scene file would (e.g. a label's text), then the object is activated.
 	/// </summary>
-	public static GameObject Build(string name, Transform parent, Type[] components, Action<GameObject> init = null, Dictionary<string, int> listCounts = null)
+	public static GameObject Build(string name, Transform parent, Type[] components, Action<GameObject> init = null, Dictionary<string, int> listCounts = null, bool active = true)
 	{
 		GameObject gameObject = new GameObject(name);
 		gameObject.SetActive(false);
@@ -100,26 +110,23 @@ public static class Host
 			}
 		}
 		if (init != null) init(gameObject);
-		gameObject.SetActive(true);
+		gameObject.SetActive(active);
 		return gameObject;
 	}
 
-	/// <summary>
-	/// Engine types, and UI components (UIBehaviour) such as text effects.
-	/// </summary>
 	static bool IsEngineType(Type type)
 	{
-		return type.Assembly == typeof(GameObject).Assembly && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-			|| typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(type);
+		return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
 	}
 
+	/// <summary>
+	/// A child holding that component, its own fields filled the same way.
+	/// </summary>
 	static object Child(GameObject parent, string name, Type type)
 	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
+		GameObject child = Build(name, parent.transform, type == typeof(GameObject) || type == typeof(Transform) ? new Type[0] : new[] { type });
 		if (type == typeof(GameObject)) return child;
-		if (type == typeof(Transform)) return child.transform;
-		return child.AddComponent(type);
+		return child.GetComponent(type);
 	}
 
 	/// <summary>
@@ -156,12 +163,16 @@ public static class Host
 	}
 
 	/// <summary>
-	/// The front-most (newest) active component of that type name.
+	/// The front-most (newest) active component of that type name, else an inactive one (a panel that a
+	/// button elsewhere opens).
 	/// </summary>
 	public static Component Find(string typeName)
 	{
 		Type type = FindType(typeName);
-		return type == null ? null : UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().OrderBy(c => c.GetInstanceID()).LastOrDefault();
+		if (type == null) return null;
+		UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
+		if (found.Length == 0) found = Resources.FindObjectsOfTypeAll(type);
+		return found.Cast<Component>().OrderBy(c => c.GetInstanceID()).LastOrDefault();
 	}
 
 	static Type FindType(string name)
@@ -234,13 +245,18 @@ public static class Host
 		Debug.Log("(action ran)");
 	}
 
+	/// <summary>
+	/// memberName may index a list: "tabs.1".
+	/// </summary>
 	static string Set(string typeName, string memberName, string value)
 	{
 		Component target = Find(typeName);
 		if (target == null) return "no active " + typeName;
-		PropertyInfo property = target.GetType().GetProperty(memberName);
-		FieldInfo field = target.GetType().GetField(memberName);
+		string[] names = memberName.Split('.');
+		PropertyInfo property = target.GetType().GetProperty(names[0]);
+		FieldInfo field = target.GetType().GetField(names[0]);
 		object member = property != null ? property.GetValue(target) : field.GetValue(target);
+		if (names.Length > 1) member = ((IList)member)[int.Parse(names[1])];
 		if (member is InputField input) input.text = value;
 		else if (member is Toggle toggle) toggle.isOn = bool.Parse(value);
 		else if (property != null) property.SetValue(target, Convert(value, property.PropertyType));
@@ -251,7 +267,8 @@ public static class Host
 
 	/// <summary>
 	/// Numbers, text, true/false, enum names, obj:Name for the transform of the active object of that name,
-	/// hero:N, enemy:N (the N-th monster on the battle field) and stage:N.
+	/// hero:N, enemy:N (the N-th monster on the battle field), stage:N, and dungeon:N (stage N as a dungeon of
+	/// grade 1: this commit's dungeon list does not build its stages yet).
 	/// </summary>
 	static object Convert(string arg, Type type)
 	{
@@ -260,6 +277,12 @@ public static class Host
 		if (arg.StartsWith("hero:")) return Datas.Player.main.heroes[index];
 		if (arg.StartsWith("enemy:")) return SceneSingleton<BattleField>.Instance.rightSideSprites[index].creature;
 		if (arg.StartsWith("stage:")) return Datas.Player.main.GetStage(index);
+		if (arg.StartsWith("dungeon:"))
+		{
+			Datas.Stage dungeon = Datas.Player.main.GetStage(index);
+			dungeon.stageType = Datas.Stage.StageType.Dungeon;
+			return dungeon;
+		}
 		if (arg.StartsWith("obj:"))
 			return UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Last(t => t.name == arg.Substring(4));
 		if (type.IsEnum) return Enum.Parse(type, arg);

@@ -33,6 +33,7 @@ public class BattleField : SceneSingleton<BattleField>
 		}
 		foreach (Creature enemy in stage.CreateServants().Concat(stage.CreateBosses()))
 			rightSideSprites.Add(CreatureSprite.Create(enemy, transform));
+		if (stage.stageType != Stage.StageType.Expedition) SceneSingleton<DungeonDetailPanel>.Instance.Show(stage);
 		Player.ArrivedStageEvent(stage);
 	}
 
@@ -41,6 +42,7 @@ public class BattleField : SceneSingleton<BattleField>
 	/// </summary>
 	public void StartFellowshipStage()
 	{
+		SceneSingleton<DungeonDetailPanel>.Instance.Hide();
 		StartStage(Player.main.GetStage(Player.main.currentStage));
 	}
 

@@ -7,7 +7,7 @@ using Datas;
 public class CreatureSprite : MonoBehaviour
 {
 	public Creature creature;
-	public CreatureUI creatureUI;
+	public CreatureUI creatureUI { get; private set; }
 
 	public static CreatureSprite Create(Creature creature, Transform parent)
 	{

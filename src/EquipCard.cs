@@ -26,4 +26,15 @@ public class EquipCard : MonoBehaviour
 		card.titleText.text = Localization.Format(equip.equipBase.name) + " Lv." + equip.level;
 		return card;
 	}
+
+	/// <summary>
+	/// true destroys the card, false only hides it.
+	/// </summary>
+	public void Hide(bool isDestroy)
+	{
+		if (isDestroy)
+			Destroy(gameObject);
+		else
+			gameObject.SetActive(false);
+	}
 }

@@ -69,6 +69,16 @@ public class GameManager : Singleton<GameManager>
 		SceneManager.LoadSceneAsync("Intro");
 	}
 
+	/// <summary>
+	/// Shows an ad when one is ready; true when it was shown.
+	/// </summary>
+	public bool ShowAdmob(bool isReward, int placement)
+	{
+		if (!GoogleMobileAds.Api.InterstitialAd.IsLoaded()) return false;
+		GoogleMobileAds.Api.InterstitialAd.Show();
+		return true;
+	}
+
 	public void QuitApplication()
 	{
 		Application.Quit();

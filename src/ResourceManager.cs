@@ -10,4 +10,15 @@ public class ResourceManager : SceneSingleton<ResourceManager>
 		Resources.Load<AudioClip>("Sounds/UI/" + soundName);
 		Debug.Log("PlayUISound " + soundName);
 	}
+
+	public void StartMusic(Datas.StageInfo stageInfo)
+	{
+		Resources.Load<AudioClip>("Sounds/Music/" + stageInfo.stage.stageType);
+		Debug.Log("StartMusic " + stageInfo.stage.stageType);
+	}
+
+	public Sprite GetSkillSprite(string abilityName)
+	{
+		return Resources.Load<Sprite>("Sprites/Skill/" + abilityName);
+	}
 }

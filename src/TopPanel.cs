@@ -12,6 +12,7 @@ public class TopPanel : SceneSingleton<TopPanel>
 
 	void OnEnable()
 	{
+		Player.ArrivedStageEvent += HideResultNotice;
 		Player.VictoryStageEvent += ShowVictory;
 		Player.DefeatStageEvent += ShowDefeat;
 		HideResultNotice();
@@ -19,6 +20,7 @@ public class TopPanel : SceneSingleton<TopPanel>
 
 	void OnDisable()
 	{
+		Player.ArrivedStageEvent -= HideResultNotice;
 		Player.VictoryStageEvent -= ShowVictory;
 		Player.DefeatStageEvent -= ShowDefeat;
 	}
@@ -39,6 +41,11 @@ public class TopPanel : SceneSingleton<TopPanel>
 	{
 		resultNoticeText.text = Localization.Format("패배");
 		resultNoticeText.gameObject.SetActive(true);
+	}
+
+	void HideResultNotice(Stage stage)
+	{
+		HideResultNotice();
 	}
 
 	public void HideResultNotice()

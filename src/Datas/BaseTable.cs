@@ -70,6 +70,31 @@ namespace Datas
 		}
 
 		/// <summary>
+		/// The value at a level; -1 means the current level.
+		/// </summary>
+		public double GetValue(double level)
+		{
+			if (level == -1) level = currentLevel;
+			return value + valueGap * level;
+		}
+
+		public double GetCustomValue(double level)
+		{
+			return customValue;
+		}
+
+		/// <summary>
+		/// One level more: the copy's own level, else the player's.
+		/// </summary>
+		public void LevelUp()
+		{
+			if (individualLevel >= 0)
+				individualLevel++;
+			else
+				Player.main.upgradeLevels[code] = currentLevel + 1;
+		}
+
+		/// <summary>
 		/// The price of count levels from level on; -1 means the current level.
 		/// </summary>
 		public double GetLvUpPrice(int level, int count = 1)
@@ -86,6 +111,17 @@ namespace Datas
 	public class SkillBase : BaseTable<SkillBase>
 	{
 		public enum BuffType { None, Attack, Defence, Speed }
+
+		/// <summary>
+		/// The Ability stat the skill raises; its icon is named after it.
+		/// </summary>
+		public string abilityName;
+		public string description;
+
+		public string GetDescription()
+		{
+			return Localization.Format(description);
+		}
 	}
 
 	[Serializable]
@@ -128,6 +164,7 @@ namespace Datas
 		public string type;
 		public double hpMax;
 		public bool isBoss;
+		public List<string> skillCodes = new List<string>();
 
 		public static string MonsterCodeFromIntCode(int intCode)
 		{

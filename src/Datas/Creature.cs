@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace Datas
@@ -20,6 +21,7 @@ namespace Datas
 		public ObscuredInt vitStat;
 		public double hp;
 		public float coolTime;
+		public List<string> passiveSkillCodes = new List<string>();
 
 		[JsonFx.Json.JsonIgnore]
 		public CreatureBase creatureBase { get { return CreatureBase.GetBase(code); } }
@@ -31,6 +33,7 @@ namespace Datas
 			this.code = code;
 			this.side = side;
 			hp = creatureBase.hpMax;
+			passiveSkillCodes.AddRange(creatureBase.skillCodes);
 		}
 
 		public bool IsLive()

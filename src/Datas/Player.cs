@@ -18,8 +18,14 @@ namespace Datas
 		public static Action<Stage> VictoryStageEvent = delegate { };
 		public static Action<Stage> DefeatStageEvent = delegate { };
 		public static Action<Stage> RewardedStageEvent = delegate { };
+		public static Action<Equip> AddedEquipEvent = delegate { };
 
 		public List<Creature> heroes = new List<Creature>();
+		public List<Equip> equips = new List<Equip>();
+		/// <summary>
+		/// Grade boxes opened in a row without a top grade, by the box's base grade.
+		/// </summary>
+		public int[] gradeBoxFailCounts = new int[7];
 		public Dictionary<string, double> jewels = new Dictionary<string, double>();
 		public Dictionary<string, int> materials = new Dictionary<string, int>();
 		/// <summary>
@@ -83,6 +89,15 @@ namespace Datas
 		{
 			foreach (Jewel.Type type in Enum.GetValues(typeof(Jewel.Type)))
 				jewels[type.ToString()] = count;
+		}
+
+		/// <summary>
+		/// Adds the equip once; AddedEquipEvent is raised unless isSilent, also when it was added before.
+		/// </summary>
+		public void AddEquip(Equip equip, bool isSilent)
+		{
+			if (!equips.Contains(equip)) equips.Add(equip);
+			if (!isSilent) AddedEquipEvent(equip);
 		}
 
 		public void AddMaterial(string code, int count, string reason = "")

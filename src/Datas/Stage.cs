@@ -18,6 +18,30 @@ namespace Datas
 		public List<string> bossCodes = new List<string>();
 		public List<Treasure> rewardTreasures = new List<Treasure>();
 		public bool isEndStage;
+		/// <summary>
+		/// Set when the stage is played with another player's heroes.
+		/// </summary>
+		public Rank playerRank;
+
+		public string GetTitle()
+		{
+			switch (stageType)
+			{
+				case StageType.Dungeon: return Localization.Format("{0} 던전", EquipBase.GetGradeTitle(grade));
+				case StageType.WorldBoss: return Localization.Format("월드보스");
+				default: return Localization.Format("원정");
+			}
+		}
+
+		public string GetFullTitle()
+		{
+			return GetTitle() + " STAGE " + level;
+		}
+
+		public Treasure GetFirstTreasure()
+		{
+			return rewardTreasures[0];
+		}
 
 		public List<Creature> CreateServants()
 		{

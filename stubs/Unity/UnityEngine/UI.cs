@@ -183,15 +183,26 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
         bool m_IsOn;
 
-        // A different value calls onValueChanged with it; the same value does nothing.
+        // A different value calls onValueChanged with it; the same value does nothing. Switching one on
+        // switches the others of its group off.
         public bool isOn
         {
             get => m_IsOn;
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (value && group != null)
+                    foreach (Toggle t in Resources.FindObjectsOfTypeAll<Toggle>()) if (t != this && t.group == group) t.isOn = false;
+                onValueChanged.Invoke(value);
+            }
         }
     }
+
+    public class ToggleGroup : UIBehaviour { }
 
     public class InputField : Selectable
     {
