@@ -43,6 +43,7 @@ public static class Host
 				g => { foreach (string layer in new[] { "BackUI", "MiddleUI", "FrontUI" }) Build(layer, g.transform, new Type[0]); });
 			Build("BattleField", null, new[] { typeof(BattleField) });
 			Build("ResourceManager", null, new[] { typeof(ResourceManager) });
+			Build("WorldManager", null, new[] { typeof(WorldManager) });
 			Transform canvas = Build("Canvas", null, new[] { typeof(UICanvas) }).transform;
 			Build("Title", canvas, new[] { typeof(Text), typeof(LocalText) }, g => g.GetComponent<Text>().text = "게임 시작");
 			Build("TopPanel", canvas, new[] { typeof(TopPanel) });
@@ -62,14 +63,35 @@ public static class Host
 				panel.autoStatToggle.onValueChanged.AddListener(on => panel.ChangedAutoStat());
 				panel.debugToggle.onValueChanged.AddListener(on => panel.ChangedDebugMode());
 			});
+			Build("EquipManageList", canvas, new[] { typeof(EquipManageList) }, g => {
+				EquipManageList list = g.GetComponent<EquipManageList>();
+				list.noEquipPanel.AddComponent<Text>();
+				foreach (EquipManageList.EquipTypeButton.Type type in Enum.GetValues(typeof(EquipManageList.EquipTypeButton.Type)))
+				{
+					GameObject button = Build(type + "Button", g.transform, new[] { typeof(Button) });
+					Build("Text", button.transform, new[] { typeof(Text) });
+					Build("Active", button.transform, new[] { typeof(Image) });
+					list.typeButtons.Add(new EquipManageList.EquipTypeButton() { type = type, gameObject = button });
+				}
+			});
+			Build("EquipSelectionList", canvas, new[] { typeof(EquipSelectionList) }, g => g.GetComponent<EquipSelectionList>().noEquipPanel.AddComponent<Text>(), null, false);
+			Build("EquipStoreList", canvas, new[] { typeof(EquipStoreList) });
+			Build("HeroBattleList", canvas, new[] { typeof(HeroBattleList) }, g => {
+				ToggleGroup group = g.AddComponent<ToggleGroup>();
+				foreach (Toggle toggle in g.GetComponent<HeroBattleList>().gapToggles) toggle.group = group;
+			}, new Dictionary<string, int>() { { "gapToggles", 3 } });
+			Build("HeroList", canvas, new[] { typeof(HeroList) }, g => {
+				ToggleGroup group = g.AddComponent<ToggleGroup>();
+				foreach (UITab tab in g.GetComponent<HeroList>().tabs) { tab.group = group; Build("Text", tab.transform, new[] { typeof(Text) }); }
+				g.GetComponent<HeroList>().tabs[0].isOn = true;
+			}, new Dictionary<string, int>() { { "tabs", 2 } });
 			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
-			Build("WorldManager", null, new[] { typeof(WorldManager) });
 		});
 		Prefab("Prefabs/UI/MFMsgBox", typeof(MFMsgBox));
 		Prefab("Prefabs/UI/Dim", typeof(Dim));
 		Prefab("Prefabs/LoadingPanel", typeof(LoadingPanel));
 		Prefab("Prefabs/UI/EquipCard", typeof(EquipCard));
-		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem) })
+		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem), typeof(EquipListItem), typeof(HeroListItem) })
 			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g), new Dictionary<string, int>() { { "skillImages", 3 } });
 	}
 
@@ -120,11 +142,12 @@ public static class Host
 	}
 
 	/// <summary>
-	/// A child holding that component, its own fields filled the same way.
+	/// A child holding that component, its own fields filled the same way; a ScrollRect gets its content.
 	/// </summary>
 	static object Child(GameObject parent, string name, Type type)
 	{
-		GameObject child = Build(name, parent.transform, type == typeof(GameObject) || type == typeof(Transform) ? new Type[0] : new[] { type });
+		GameObject child = Build(name, parent.transform, type == typeof(GameObject) || type == typeof(Transform) ? new Type[0] : new[] { type },
+			g => { if (g.GetComponent<ScrollRect>() is ScrollRect scroll) scroll.content = (RectTransform)Build("content", g.transform, new[] { typeof(RectTransform) }).transform; });
 		if (type == typeof(GameObject)) return child;
 		return child.GetComponent(type);
 	}

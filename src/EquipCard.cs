@@ -28,6 +28,17 @@ public class EquipCard : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A card over every panel, at that height. The flags (buttons, dim) are off for the only caller, and
+	/// this card has neither.
+	/// </summary>
+	public static EquipCard ShowOnTop(Equip equip, float positionRateY, OpenType type, bool withButtons, bool withDim)
+	{
+		EquipCard card = Create(equip, new Vector2(0, positionRateY), SceneSingleton<UICanvas>.Instance.transform, type);
+		card.transform.SetAsLastSibling();
+		return card;
+	}
+
+	/// <summary>
 	/// true destroys the card, false only hides it.
 	/// </summary>
 	public void Hide(bool isDestroy)

@@ -57,6 +57,15 @@ namespace Datas
 		/// </summary>
 		public int individualLevel = -1;
 
+		/// <summary>
+		/// Starts the next level: pays its price unless isFree, then levels up.
+		/// </summary>
+		public void StartLevelUpProgress(bool isFree)
+		{
+			if (!isFree) Player.main.AddJewel(-GetLvUpPrice(-1), jewelType, code, reason: "LevelUp");
+			LevelUp();
+		}
+
 		[JsonFx.Json.JsonIgnore]
 		public int currentLevel
 		{
@@ -129,10 +138,38 @@ namespace Datas
 	{
 		public enum Type { Skin, Wpn, Arm, Acc, Pet }
 		static readonly string[] gradeTitles = { "일반", "고급", "희귀", "영웅", "전설", "신화" };
+		static readonly string[] typeNames = { "스킨", "무기", "방어구", "장신구", "펫" };
 
 		public Type type;
 		public int grade;
 		public string levelUpCode;
+		/// <summary>
+		/// The Ability stat the equip raises, and by how much at level 0.
+		/// </summary>
+		public string abilityName;
+		public double abilityValue;
+
+		public static string GetTypeName(Type type)
+		{
+			return Localization.Format(typeNames[(int)type]);
+		}
+
+		/// <summary>
+		/// A pet's code is its base's code; its pieces are counted under it.
+		/// </summary>
+		public string GetPetCode()
+		{
+			return code;
+		}
+
+		/// <summary>
+		/// Null when no pet has that code.
+		/// </summary>
+		public static EquipBase GetPetBase(string petCode)
+		{
+			EquipBase equipBase = GetBase(petCode);
+			return equipBase != null && equipBase.type == Type.Pet ? equipBase : null;
+		}
 
 		[JsonFx.Json.JsonIgnore]
 		public UpgradeBase levelUpUpgradeBase { get { return UpgradeBase.GetBase(levelUpCode); } }
@@ -163,8 +200,17 @@ namespace Datas
 		/// </summary>
 		public string type;
 		public double hpMax;
+		public double attack;
 		public bool isBoss;
 		public List<string> skillCodes = new List<string>();
+
+		/// <summary>
+		/// Heroes wear equips; monsters do not.
+		/// </summary>
+		public bool CanEquip(Equip equip)
+		{
+			return type == "Hero";
+		}
 
 		public static string MonsterCodeFromIntCode(int intCode)
 		{

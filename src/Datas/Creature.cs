@@ -20,11 +20,39 @@ namespace Datas
 		public ObscuredInt atkStat;
 		public ObscuredInt vitStat;
 		public double hp;
+		public int level = 1;
 		public float coolTime;
 		public List<string> passiveSkillCodes = new List<string>();
 
 		[JsonFx.Json.JsonIgnore]
 		public CreatureBase creatureBase { get { return CreatureBase.GetBase(code); } }
+
+		/// <summary>
+		/// The player's equip worn in each slot; every slot has a key, null when empty.
+		/// </summary>
+		[JsonFx.Json.JsonIgnore]
+		public Dictionary<EquipBase.Type, Equip> equipDictionarys
+		{
+			get
+			{
+				var worn = new Dictionary<EquipBase.Type, Equip>();
+				foreach (EquipBase.Type type in Enum.GetValues(typeof(EquipBase.Type)))
+					worn[type] = Player.main.equips.Find(equip => equip.equipHeroId == id && equip.equipBase.type == type);
+				return worn;
+			}
+		}
+
+		[JsonFx.Json.JsonIgnore]
+		public double offensivePoint { get { return creatureBase.attack + (int)atkStat * 5 + EquipPoint(Ability.PointType.Attack); } }
+		[JsonFx.Json.JsonIgnore]
+		public double defencePoint { get { return creatureBase.hpMax + (int)vitStat * 20 + EquipPoint(Ability.PointType.Defence); } }
+		[JsonFx.Json.JsonIgnore]
+		public double explorePoint { get { return EquipPoint(Ability.PointType.Explore); } }
+
+		/// <summary>
+		/// Battle order: by id.
+		/// </summary>
+		public static Comparison<Creature> NormalCompare = (a, b) => a.id.CompareTo(b.id);
 
 		public Creature() { }
 
@@ -34,6 +62,15 @@ namespace Datas
 			this.side = side;
 			hp = creatureBase.hpMax;
 			passiveSkillCodes.AddRange(creatureBase.skillCodes);
+		}
+
+		double EquipPoint(Ability.PointType type)
+		{
+			double point = 0;
+			foreach (Equip equip in equipDictionarys.Values)
+				if (equip != null && Ability.GetPointType(equip.equipBase.abilityName) == type)
+					point += equip.equipBase.abilityValue * (1 + equip.level * 0.1);
+			return point;
 		}
 
 		public bool IsLive()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Datas
 {
@@ -11,9 +12,19 @@ namespace Datas
 		public string log;
 		public bool isOpen;
 		public Ability.PointType pointType;
+		/// <summary>
+		/// The id of the hero wearing it; 0 when none.
+		/// </summary>
+		public long equipHeroId;
 
 		[JsonFx.Json.JsonIgnore]
 		public EquipBase equipBase { get { return EquipBase.GetBase(code); } }
+
+		/// <summary>
+		/// Higher grade first, then higher level.
+		/// </summary>
+		public static Comparison<Equip> EquipManageCompare = (a, b) => a.equipBase.grade != b.equipBase.grade ? b.equipBase.grade.CompareTo(a.equipBase.grade) : b.level.CompareTo(a.level);
+		public static Comparison<Equip> SelectionCompare = EquipManageCompare;
 
 		public Equip() { }
 

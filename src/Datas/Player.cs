@@ -19,9 +19,28 @@ namespace Datas
 		public static Action<Stage> DefeatStageEvent = delegate { };
 		public static Action<Stage> RewardedStageEvent = delegate { };
 		public static Action<Equip> AddedEquipEvent = delegate { };
+		public static Action<Equip> RemovedEquipEvent = delegate { };
+		public static Action<Equip> UpdatedEquipEvent = delegate { };
+		public static Action<Creature> UpdatedHeroEvent = delegate { };
+		public static Action<Creature> UpdatedHeroPlaceEvent = delegate { };
+		public static Action<int> UpdatedLevelUpGapEvent = delegate { };
+
+		/// <summary>
+		/// Heroes in battle at most, as in "(3/5)".
+		/// </summary>
+		public const int HeroBattleMax = 5;
 
 		public List<Creature> heroes = new List<Creature>();
 		public List<Equip> equips = new List<Equip>();
+		public List<Equip> equipsInStore = new List<Equip>();
+		/// <summary>
+		/// Pieces of pets the player has no pet of yet, by the pet's code.
+		/// </summary>
+		public Dictionary<string, int> petPieces = new Dictionary<string, int>();
+		/// <summary>
+		/// How many levels a hero goes up at a time: 1, 10 or 100.
+		/// </summary>
+		public int levelUpGap = 1;
 		/// <summary>
 		/// Grade boxes opened in a row without a top grade, by the box's base grade.
 		/// </summary>
@@ -57,6 +76,7 @@ namespace Datas
 				player.heroes.Add(hero);
 			}
 			player.previousDateTime = MFHttpManager.ServerNow;
+			player.RefreshEquipStore();
 			return player;
 		}
 
@@ -98,6 +118,16 @@ namespace Datas
 		{
 			if (!equips.Contains(equip)) equips.Add(equip);
 			if (!isSilent) AddedEquipEvent(equip);
+		}
+
+		/// <summary>
+		/// The store's stock anew: six weapons, armours and accessories of grades 1-3.
+		/// </summary>
+		public void RefreshEquipStore()
+		{
+			equipsInStore.Clear();
+			for (int i = 0; i < 6; i++)
+				equipsInStore.Add(new Equip(EquipBase.GetRandomEquipBase(1 + i % 3, new List<EquipBase.Type>() { EquipBase.Type.Wpn, EquipBase.Type.Arm, EquipBase.Type.Acc }), 1, 0, "Store", true));
 		}
 
 		public void AddMaterial(string code, int count, string reason = "")
