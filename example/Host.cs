@@ -85,12 +85,21 @@ public static class Host
 				foreach (UITab tab in g.GetComponent<HeroList>().tabs) { tab.group = group; Build("Text", tab.transform, new[] { typeof(Text) }); }
 				g.GetComponent<HeroList>().tabs[0].isOn = true;
 			}, new Dictionary<string, int>() { { "tabs", 2 } });
+			Build("QuestList", canvas, new[] { typeof(QuestList) }, g => {
+				ToggleGroup group = g.AddComponent<ToggleGroup>();
+				foreach (UITab tab in g.GetComponent<QuestList>().tabs) tab.group = group;
+				g.GetComponent<QuestList>().tabs[0].isOn = true;
+				foreach (Type list in new[] { typeof(QuestDayList), typeof(QuestWeekList) })
+					Build(list.Name, g.transform, new[] { typeof(ScrollRect), list }, l => l.GetComponent<ScrollRect>().content = (RectTransform)Build("content", l.transform, new[] { typeof(RectTransform) }).transform);
+			}, new Dictionary<string, int>() { { "tabs", 2 } });
 			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
 		});
 		Prefab("Prefabs/UI/MFMsgBox", typeof(MFMsgBox));
 		Prefab("Prefabs/UI/Dim", typeof(Dim));
 		Prefab("Prefabs/LoadingPanel", typeof(LoadingPanel));
 		Prefab("Prefabs/UI/EquipCard", typeof(EquipCard));
+		Prefab("Prefabs/UI/QuestListItem", typeof(QuestListItem));
+		Prefab("Prefabs/UI/RecommenderInputPanel", typeof(RecommenderInputPanel));
 		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem), typeof(EquipListItem), typeof(HeroListItem) })
 			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g), new Dictionary<string, int>() { { "skillImages", 3 } });
 	}

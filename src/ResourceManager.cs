@@ -17,6 +17,11 @@ public class ResourceManager : SceneSingleton<ResourceManager>
 		Debug.Log("StartMusic " + stageInfo.stage.stageType);
 	}
 
+	public Sprite GetJewelSprite(Datas.Jewel.Type type)
+	{
+		return Resources.Load<Sprite>("Sprites/Jewel/" + type);
+	}
+
 	public Sprite GetSkillSprite(string abilityName)
 	{
 		return Resources.Load<Sprite>("Sprites/Skill/" + abilityName);

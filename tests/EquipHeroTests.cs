@@ -109,10 +109,9 @@ public class EquipHeroTests
 		Debug.logged += sounds.Add;
 		Game.StartIntro("hero-phone", "g-hero");
 		Game.WaitForWorld();
-		Debug.logged -= sounds.Add;
+		sounds.Clear();
 		var battle = (HeroBattleList)Host.Find("HeroBattleList");
 		var heroes = (HeroList)Host.Find("HeroList");
-		Assert.Equal(2, sounds.Count(l => l == "PlayUISound OpenSubPanel"));
 		Assert.Equal(("원정\n(3/5)", "휴식\n(1)"), (heroes.tabs[0].GetComponentInChildren<Text>().text, heroes.tabs[1].GetComponentInChildren<Text>().text));
 
 		int gapEvents = 0;
@@ -128,7 +127,10 @@ public class EquipHeroTests
 		items[0].TouchedLevelUp();
 		Assert.Equal(101, Player.main.heroes[0].level);
 
+		int opened = sounds.Count;
 		heroes.tabs[1].isOn = true;
+		Debug.logged -= sounds.Add;
+		Assert.Equal(new[] { "PlayUISound OpenSubPanel" }, sounds.Skip(opened));
 		Player.main.heroes[3].type = Creature.Type.Battle;
 		Player.UpdatedHeroPlaceEvent(Player.main.heroes[3]);
 		Assert.Equal(4, battle.scrollRect.content.GetComponentsInChildren<HeroListItem>().Length);

@@ -175,14 +175,14 @@ public class WorldTests
 		Panel().timeField.text = "1";
 		Panel().TouchedTimeButton();
 		Host.RunFrame();
-		Assert.True(Player.main.questValues.ContainsKey("QuestDayLogin") && Player.main.upgradeLevels.ContainsKey("QuestWeekReturn"));
+		Assert.True(Player.main.questValues["QuestDayLogin"] == 1 && Player.main.upgradeLevels.ContainsKey("QuestWeekReturn"));
 		Assert.Equal(now, Player.main.previousDateTime, TimeSpan.FromSeconds(1));
 
 		Progress(now.Date.AddMinutes(1));
 		Panel().timeField.text = "2";
 		Panel().TouchedTimeButton();
 		Host.RunFrame();
-		Assert.False(Player.main.questValues.ContainsKey("QuestDayLogin"));
+		Assert.Equal(0, Player.main.questValues["QuestDayLogin"]);
 		Assert.Equal(now.DayOfWeek != DayOfWeek.Sunday, Player.main.upgradeLevels.ContainsKey("QuestWeekReturn"));
 
 		Progress(now.Date.AddDays(-(int)now.DayOfWeek).AddMinutes(1));

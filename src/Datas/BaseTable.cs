@@ -79,6 +79,15 @@ namespace Datas
 		}
 
 		/// <summary>
+		/// -1 means the current level.
+		/// </summary>
+		public bool isMaxLevel(int level)
+		{
+			if (level == -1) level = currentLevel;
+			return level >= maxLevel;
+		}
+
+		/// <summary>
 		/// The value at a level; -1 means the current level.
 		/// </summary>
 		public double GetValue(double level)

@@ -10,6 +10,11 @@ namespace Datas
 	public class DataManager : Singleton<DataManager>
 	{
 		/// <summary>
+		/// Events sent by mail, by name (e.g. "QuestEvent", whose rewardValue multiplies daily quest rewards).
+		/// </summary>
+		public Dictionary<string, MailData> mailEvents = new Dictionary<string, MailData>();
+
+		/// <summary>
 		/// Reads a file that SaveJson wrote with the same key; null when it is missing or unreadable.
 		/// </summary>
 		public static T LoadJson<T>(string fileName, string key) where T : class

@@ -24,6 +24,8 @@ namespace Datas
 		public static Action<Creature> UpdatedHeroEvent = delegate { };
 		public static Action<Creature> UpdatedHeroPlaceEvent = delegate { };
 		public static Action<int> UpdatedLevelUpGapEvent = delegate { };
+		public static Action<string> UpdatedQuestEvent = delegate { };
+		public static Action UpdatedMailEvent = delegate { };
 
 		/// <summary>
 		/// Heroes in battle at most, as in "(3/5)".
@@ -58,6 +60,11 @@ namespace Datas
 		public DateTime weekDungeonDateTime;
 		public List<string> weekDungeonRewards = new List<string>();
 		public int weekDungeonTry;
+		public string userName = string.Empty;
+		/// <summary>
+		/// The player id of the player who recommended this one; 0 until set.
+		/// </summary>
+		public long recommender;
 
 		[JsonFx.Json.JsonIgnore]
 		public double gold { get { return GetJewel(Jewel.Type.Gold); } }
@@ -68,6 +75,9 @@ namespace Datas
 		public static Player NewPlayer()
 		{
 			Player player = new Player();
+			player.userName = Singleton<AccountManager>.Instance.account.name;
+			foreach (UpgradeBase quest in UpgradeBase.GetBases().Where(b => b.code.StartsWith("Quest")))
+				player.questValues[quest.code] = 0;
 			foreach (CreatureBase creatureBase in CreatureBase.GetBases().Where(b => b.type == "Hero"))
 			{
 				Creature hero = new Creature(creatureBase.code, Creature.Side.Left);
@@ -137,6 +147,29 @@ namespace Datas
 			materials[code] = have + count;
 		}
 
+		public void AddQuestValue(string code, int value)
+		{
+			questValues[code] += value;
+			UpdatedQuestEvent(code);
+		}
+
+		/// <summary>
+		/// Once the quest's progress reaches its target: its reward (times a "QuestEvent" mail event's
+		/// value for daily quests), and its next level.
+		/// </summary>
+		public void RewardQuest(string code)
+		{
+			UpgradeBase quest = UpgradeBase.GetBase(code);
+			if (quest.isMaxLevel(-1) || questValues[code] < quest.GetValue(-1)) return;
+			double reward = quest.GetLvUpPrice(-1);
+			MailData mailData;
+			if (code.StartsWith("QuestDay") && DataManager.Instance.mailEvents.TryGetValue("QuestEvent", out mailData))
+				reward *= mailData.rewardValue;
+			AddJewel(reward, quest.jewelType, code, reason: "Quest");
+			quest.LevelUp();
+			UpdatedQuestEvent(code);
+		}
+
 		/// <summary>
 		/// Expedition stage of this level: three servants and a boss from the monster table, and gold.
 		/// </summary>
@@ -165,7 +198,7 @@ namespace Datas
 
 		void ResetQuests(string prefix)
 		{
-			foreach (string code in questValues.Keys.Where(c => c.StartsWith(prefix)).ToList()) questValues.Remove(code);
+			foreach (string code in questValues.Keys.Where(c => c.StartsWith(prefix)).ToList()) questValues[code] = 0;
 			foreach (string code in upgradeLevels.Keys.Where(c => c.StartsWith(prefix)).ToList()) upgradeLevels.Remove(code);
 		}
 	}

@@ -68,7 +68,7 @@ namespace Datas
 
 		public override Sprite GetIconSprite()
 		{
-			return Resources.Load<Sprite>("Sprites/Jewel/" + type);
+			return SceneSingleton<ResourceManager>.Instance.GetJewelSprite(type);
 		}
 
 		public override void GiveTo(Player player)

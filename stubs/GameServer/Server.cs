@@ -54,6 +54,11 @@ namespace GameServer
 				["login_v2.php"] = Login,
 				["set_email.php"] = r => { Account(r)["email"] = Str(r.body["email"]); return new JsonObject(); },
 				["set_save_data.php"] = r => { Account(r)["saveData"] = Str(r.body["saveData"]); return new JsonObject(); },
+				["set_recommender.php"] = r => {
+					Account(r);
+					var named = FindAccount("playerId", Str(r.body["userName"])) ?? throw new Fail(global::ErrorCode.RecommenderNotExist, "no such user");
+					return new JsonObject { ["recommender"] = Num(named["playerId"]) };
+				},
 			};
 		}
 
