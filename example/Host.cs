@@ -92,6 +92,11 @@ public static class Host
 				foreach (Type list in new[] { typeof(QuestDayList), typeof(QuestWeekList) })
 					Build(list.Name, g.transform, new[] { typeof(ScrollRect), list }, l => l.GetComponent<ScrollRect>().content = (RectTransform)Build("content", l.transform, new[] { typeof(RectTransform) }).transform);
 			}, new Dictionary<string, int>() { { "tabs", 2 } });
+			Build("PvpRankList", canvas, new[] { typeof(PvpRankList) }, g => {
+				PvpRankList list = g.GetComponent<PvpRankList>();
+				list.playerPanel.transform.SetParent(list.playerPanelDim.transform, false);
+			}, null, false);
+			Build("PvpRewardList", canvas, new[] { typeof(PvpRewardList) }, null, null, false);
 			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
 		});
 		Prefab("Prefabs/UI/MFMsgBox", typeof(MFMsgBox));
@@ -100,8 +105,8 @@ public static class Host
 		Prefab("Prefabs/UI/EquipCard", typeof(EquipCard));
 		Prefab("Prefabs/UI/QuestListItem", typeof(QuestListItem));
 		Prefab("Prefabs/UI/RecommenderInputPanel", typeof(RecommenderInputPanel));
-		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem), typeof(EquipListItem), typeof(HeroListItem) })
-			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g), new Dictionary<string, int>() { { "skillImages", 3 } });
+		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem), typeof(EquipListItem), typeof(HeroListItem), typeof(PvpRankItem), typeof(PvpRewardItem) })
+			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g), new Dictionary<string, int>() { { "skillImages", 3 }, { "rewardImages", 3 }, { "rewardText", 3 } });
 	}
 
 	static void Prefab(string path, params Type[] components)

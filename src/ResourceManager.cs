@@ -22,6 +22,14 @@ public class ResourceManager : SceneSingleton<ResourceManager>
 		return Resources.Load<Sprite>("Sprites/Jewel/" + type);
 	}
 
+	/// <summary>
+	/// Ranks 1-3 have their own badge; the others share badge 0.
+	/// </summary>
+	public Sprite GetRankBadge(int rank)
+	{
+		return Resources.Load<Sprite>("Sprites/RankBadge/" + (rank >= 1 && rank <= 3 ? rank : 0));
+	}
+
 	public Sprite GetSkillSprite(string abilityName)
 	{
 		return Resources.Load<Sprite>("Sprites/Skill/" + abilityName);

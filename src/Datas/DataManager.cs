@@ -13,6 +13,11 @@ namespace Datas
 		/// Events sent by mail, by name (e.g. "QuestEvent", whose rewardValue multiplies daily quest rewards).
 		/// </summary>
 		public Dictionary<string, MailData> mailEvents = new Dictionary<string, MailData>();
+		/// <summary>
+		/// When ranks and rank infos last changed; a rank list fetched before is fetched again.
+		/// </summary>
+		public DateTime rankUpdateDateTime;
+		public DateTime rankInfosUpdateDateTime;
 
 		/// <summary>
 		/// Reads a file that SaveJson wrote with the same key; null when it is missing or unreadable.

@@ -54,6 +54,14 @@ namespace GameServer
 				["login_v2.php"] = Login,
 				["set_email.php"] = r => { Account(r)["email"] = Str(r.body["email"]); return new JsonObject(); },
 				["set_save_data.php"] = r => { Account(r)["saveData"] = Str(r.body["saveData"]); return new JsonObject(); },
+				["get_ranklist_v3.php"] = r => new JsonObject { ["ranks"] = new JsonArray(Ranks(r).Select(Row).ToArray()) },
+				["get_rank_v3.php"] = r => {
+					JsonObject rank = Row(Ranks(r).First(row => Num(row["playerId"]) == Num(r.body["playerId"])));
+					rank["__type"] = "Datas.Rank";
+					rank["type"] = Str(r.body["type"]);
+					return new JsonObject { ["rank"] = rank };
+				},
+				["get_rewardlist_v2.php"] = r => new JsonObject { ["rankRewards"] = data["rankRewards"][Str(r.body["type"])].DeepClone() },
 				["set_recommender.php"] = r => {
 					Account(r);
 					var named = FindAccount("playerId", Str(r.body["userName"])) ?? throw new Fail(global::ErrorCode.RecommenderNotExist, "no such user");
@@ -183,6 +191,25 @@ namespace GameServer
 		public static JsonObject Account(Request r)
 		{
 			return r.account ?? throw new Fail(300, "login expired");
+		}
+
+		// The ranks of the requested type, best first, with the player's own among them.
+		List<JsonObject> Ranks(Request r)
+		{
+			JsonObject own = Account(r);
+			var ranks = data["ranks"][Str(r.body["type"])].AsArray().Select(row => (JsonObject)row).ToList();
+			if (!ranks.Any(row => Num(row["playerId"]) == Num(own["playerId"])))
+				ranks.Add(new JsonObject { ["playerId"] = Num(own["playerId"]), ["userName"] = Str(own["playerId"]), ["point"] = 1000, ["win"] = 0, ["lose"] = 0, ["winStreak"] = 0, ["floor"] = 1, ["minutesAgo"] = 0, ["heroCodes"] = new JsonArray("H001") });
+			return ranks.OrderByDescending(row => Num(row["point"])).ToList();
+		}
+
+		// A rank row as the client reads it: its save time from minutesAgo.
+		static JsonObject Row(JsonObject row)
+		{
+			var copy = (JsonObject)row.DeepClone();
+			copy["saveTime"] = DateTime.UtcNow.AddMinutes(-Num(row["minutesAgo"])).ToString("o");
+			copy.Remove("minutesAgo");
+			return copy;
 		}
 
 		public static string Str(JsonNode n)
