@@ -97,6 +97,8 @@ public static class Host
 				list.playerPanel.transform.SetParent(list.playerPanelDim.transform, false);
 			}, null, false);
 			Build("PvpRewardList", canvas, new[] { typeof(PvpRewardList) }, null, null, false);
+			Build("WorldBossDetailPanel", canvas, new[] { typeof(WorldBossDetailPanel) }, g => g.GetComponent<WorldBossDetailPanel>().resultPanel.gameObject.SetActive(false), null, false);
+			Build("WorldBossRankList", canvas, new[] { typeof(WorldBossRankList) }, null, null, false);
 			Build("FadeInOutPanel", canvas, new[] { typeof(Image), typeof(FadeInOutPanel) });
 		});
 		Prefab("Prefabs/UI/MFMsgBox", typeof(MFMsgBox));
@@ -105,13 +107,17 @@ public static class Host
 		Prefab("Prefabs/UI/EquipCard", typeof(EquipCard));
 		Prefab("Prefabs/UI/QuestListItem", typeof(QuestListItem));
 		Prefab("Prefabs/UI/RecommenderInputPanel", typeof(RecommenderInputPanel));
-		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem), typeof(EquipListItem), typeof(HeroListItem), typeof(PvpRankItem), typeof(PvpRewardItem) })
+		Prefab("Prefabs/UI/WorldBossListItem", typeof(WorldBossListItem), false);
+		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem), typeof(EquipListItem), typeof(HeroListItem), typeof(PvpRankItem), typeof(PvpRewardItem), typeof(WorldBossRankItem) })
 			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g), new Dictionary<string, int>() { { "skillImages", 3 }, { "rewardImages", 3 }, { "rewardText", 3 } });
 	}
 
-	static void Prefab(string path, params Type[] components)
+	/// <summary>
+	/// A prefab saved inactive is one whose Create activates it once filled.
+	/// </summary>
+	static void Prefab(string path, Type component, bool active = true)
 	{
-		Build(path.Substring(path.LastIndexOf('/') + 1), null, components, g => Resources.Register(path, g));
+		Build(path.Substring(path.LastIndexOf('/') + 1), null, new[] { component }, g => Resources.Register(path, g), null, active);
 	}
 
 	/// <summary>
@@ -156,11 +162,13 @@ public static class Host
 	}
 
 	/// <summary>
-	/// A child holding that component, its own fields filled the same way; a ScrollRect gets its content.
+	/// A child holding that component, its own fields filled the same way; a ScrollRect gets its content, and
+	/// a button or toggle its image.
 	/// </summary>
 	static object Child(GameObject parent, string name, Type type)
 	{
-		GameObject child = Build(name, parent.transform, type == typeof(GameObject) || type == typeof(Transform) ? new Type[0] : new[] { type },
+		Type[] components = type == typeof(GameObject) || type == typeof(Transform) ? new Type[0] : typeof(Selectable).IsAssignableFrom(type) ? new[] { typeof(Image), type } : new[] { type };
+		GameObject child = Build(name, parent.transform, components,
 			g => { if (g.GetComponent<ScrollRect>() is ScrollRect scroll) scroll.content = (RectTransform)Build("content", g.transform, new[] { typeof(RectTransform) }).transform; });
 		if (type == typeof(GameObject)) return child;
 		return child.GetComponent(type);
@@ -255,8 +263,10 @@ public static class Host
 		for (int i = 0; i < parameters.Length; i++)
 		{
 			Type p = parameters[i].ParameterType;
-			if (typeof(Delegate).IsAssignableFrom(p))
-				values[i] = Delegate.CreateDelegate(p, typeof(Host).GetMethod(nameof(ActionRan), BindingFlags.Static | BindingFlags.NonPublic));
+			if (p == typeof(Action))
+				values[i] = (Action)ActionRan;
+			else if (typeof(Delegate).IsAssignableFrom(p))
+				values[i] = null;
 			else if (p == typeof(Transform) && (next >= args.Length || !args[next].StartsWith("obj:")))
 				values[i] = target.transform;
 			else if (next < args.Length)
@@ -304,7 +314,7 @@ public static class Host
 
 	/// <summary>
 	/// Numbers, text, true/false, enum names, obj:Name for the transform of the active object of that name,
-	/// hero:N, enemy:N (the N-th monster on the battle field), stage:N, and dungeon:N (stage N as a dungeon of
+	/// hero:N, enemy:N (the N-th monster on the battle field), stage:N, boss:N (the N-th world boss), and dungeon:N (stage N as a dungeon of
 	/// grade 1: this commit's dungeon list does not build its stages yet).
 	/// </summary>
 	static object Convert(string arg, Type type)
@@ -314,6 +324,7 @@ public static class Host
 		if (arg.StartsWith("hero:")) return Datas.Player.main.heroes[index];
 		if (arg.StartsWith("enemy:")) return SceneSingleton<BattleField>.Instance.rightSideSprites[index].creature;
 		if (arg.StartsWith("stage:")) return Datas.Player.main.GetStage(index);
+		if (arg.StartsWith("boss:")) return Datas.DataManager.Instance.worldBossInfos[index];
 		if (arg.StartsWith("dungeon:"))
 		{
 			Datas.Stage dungeon = Datas.Player.main.GetStage(index);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using JsonFx.Json;
 using UnityEngine;
@@ -18,6 +19,30 @@ namespace Datas
 		/// </summary>
 		public DateTime rankUpdateDateTime;
 		public DateTime rankInfosUpdateDateTime;
+		public List<WorldBossInfo> worldBossInfos = new List<WorldBossInfo>();
+		public DateTime worldBossUpdateDateTime;
+
+		/// <summary>
+		/// Loads the world bosses, then raises UpdatedWorldBossEvent and calls back with the error code;
+		/// retryCount is how often a failed load is tried again before that.
+		/// </summary>
+		public void UpdateWorldBossDatas(int retryCount, Action<int> afterUpdate = null)
+		{
+			MFHttpManager.Instance.Request(GameManager.GetServerUrl() + "get_world_boss_infos.php", new Dictionary<string, object>(), (NetworkData networkData) => {
+				if (networkData.errorCode == 0)
+				{
+					worldBossInfos = new List<WorldBossInfo>(((object[])networkData.items["worldBossInfos"]).Cast<WorldBossInfo>());
+					worldBossUpdateDateTime = DateTime.UtcNow;
+					Player.UpdatedWorldBossEvent();
+				}
+				else if (retryCount > 0)
+				{
+					UpdateWorldBossDatas(retryCount - 1, afterUpdate);
+					return;
+				}
+				if (afterUpdate != null) afterUpdate(networkData.errorCode);
+			}, false);
+		}
 
 		/// <summary>
 		/// Reads a file that SaveJson wrote with the same key; null when it is missing or unreadable.

@@ -29,6 +29,14 @@ namespace Datas
 		public Equip() { }
 
 		/// <summary>
+		/// The level, hidden until the equip is opened.
+		/// </summary>
+		public string GetDisplayHiddenLv()
+		{
+			return isOpen ? level.ToString() : "???";
+		}
+
+		/// <summary>
 		/// A new piece found at the given stage; isOpen false leaves it unopened.
 		/// </summary>
 		public Equip(EquipBase equipBase, int level = 0, int stage = 0, string log = "", bool isOpen = false, Ability.PointType pointType = Ability.PointType.None)

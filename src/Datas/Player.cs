@@ -26,11 +26,13 @@ namespace Datas
 		public static Action<int> UpdatedLevelUpGapEvent = delegate { };
 		public static Action<string> UpdatedQuestEvent = delegate { };
 		public static Action UpdatedMailEvent = delegate { };
+		public static Action UpdatedWorldBossEvent = delegate { };
 
 		/// <summary>
 		/// Heroes in battle at most, as in "(3/5)".
 		/// </summary>
 		public const int HeroBattleMax = 5;
+		public const int EquipBagMax = 100;
 
 		public List<Creature> heroes = new List<Creature>();
 		public List<Equip> equips = new List<Equip>();
@@ -65,6 +67,10 @@ namespace Datas
 		/// The player id of the player who recommended this one; 0 until set.
 		/// </summary>
 		public long recommender;
+		/// <summary>
+		/// World bosses whose reward was taken, by id.
+		/// </summary>
+		public List<long> worldBossRewardedKeys = new List<long>();
 
 		[JsonFx.Json.JsonIgnore]
 		public double gold { get { return GetJewel(Jewel.Type.Gold); } }
@@ -138,6 +144,11 @@ namespace Datas
 			equipsInStore.Clear();
 			for (int i = 0; i < 6; i++)
 				equipsInStore.Add(new Equip(EquipBase.GetRandomEquipBase(1 + i % 3, new List<EquipBase.Type>() { EquipBase.Type.Wpn, EquipBase.Type.Arm, EquipBase.Type.Acc }), 1, 0, "Store", true));
+		}
+
+		public bool IsEquipSpace(int count)
+		{
+			return equips.Count + count <= EquipBagMax;
 		}
 
 		public void AddMaterial(string code, int count, string reason = "")

@@ -38,6 +38,14 @@ namespace Datas
 			return GetTitle() + " STAGE " + level;
 		}
 
+		/// <summary>
+		/// The kill rate of a battle: a victory kills the stage's monsters once, a defeat none.
+		/// </summary>
+		public decimal GetResultPoint(bool victory)
+		{
+			return victory ? 1m : 0m;
+		}
+
 		public Treasure GetFirstTreasure()
 		{
 			return rewardTreasures[0];

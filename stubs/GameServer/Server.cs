@@ -61,7 +61,11 @@ namespace GameServer
 					rank["type"] = Str(r.body["type"]);
 					return new JsonObject { ["rank"] = rank };
 				},
+				["get_world_boss_ranks_simple.php"] = r => handlers["get_world_boss_ranks.php"](r),
 				["get_rewardlist_v2.php"] = r => new JsonObject { ["rankRewards"] = data["rankRewards"][Str(r.body["type"])].DeepClone() },
+				["get_world_boss_infos.php"] = r => new JsonObject { ["worldBossInfos"] = new JsonArray(data["worldBosses"].AsArray().Select(b => (JsonNode)BossInfo(r, (JsonObject)b)).ToArray()) },
+				["get_world_boss_ranks.php"] = r => new JsonObject { ["worldBossRanks"] = new JsonArray(BossRanks(r, Boss(r)).OrderByDescending(row => Num(row["point"])).Select(row => (JsonNode)row).ToArray()) },
+				["set_world_boss_rank.php"] = SetWorldBossRank,
 				["set_recommender.php"] = r => {
 					Account(r);
 					var named = FindAccount("playerId", Str(r.body["userName"])) ?? throw new Fail(global::ErrorCode.RecommenderNotExist, "no such user");
@@ -193,6 +197,71 @@ namespace GameServer
 			return r.account ?? throw new Fail(300, "login expired");
 		}
 
+		// World bosses: times relative to the server's start, the player's own rank entry kept per account,
+		// "player" as finder or winner meaning the asking player.
+		readonly DateTime started = DateTime.UtcNow;
+
+		JsonObject Boss(Request r)
+		{
+			return data["worldBosses"].AsArray().Select(b => (JsonObject)b).FirstOrDefault(b => Num(b["id"]) == Num(r.body["infoId"]));
+		}
+
+		List<JsonObject> BossRanks(Request r, JsonObject boss)
+		{
+			JsonObject own = Account(r);
+			var ranks = boss["ranks"].AsArray().Select(row => (JsonObject)row).ToList();
+			if (!ranks.Any(row => Num(row["playerId"]) == Num(own["playerId"])))
+			{
+				var mine = (JsonObject)(boss["playerRank"]?.DeepClone() ?? new JsonObject { ["battle"] = 0, ["killRate"] = 0 });
+				mine["playerId"] = Num(own["playerId"]);
+				mine["userName"] = Str(own["playerId"]);
+				mine["minutesAgo"] = 0;
+				boss["ranks"].AsArray().Add(mine);
+				ranks.Add(mine);
+			}
+			return ranks.Select(row => {
+				JsonObject rank = Row(row);
+				rank["__type"] = "Datas.WorldBossRank";
+				rank["point"] = (long)(Num(row["battle"]) * 10 * Dbl(boss["pointRate"]) + Dbl(row["killRate"]) * 10 * Dbl(boss["pointRate"]));
+				return rank;
+			}).ToList();
+		}
+
+		JsonObject BossInfo(Request r, JsonObject boss)
+		{
+			long own = Num(Account(r)["playerId"]);
+			List<JsonObject> ranks = BossRanks(r, boss);
+			return new JsonObject
+			{
+				["__type"] = "Datas.WorldBossInfo", ["id"] = Num(boss["id"]), ["bossCode"] = Str(boss["bossCode"]), ["level"] = Num(boss["level"]),
+				["equipGrade"] = Num(boss["equipGrade"]), ["pointRate"] = Dbl(boss["pointRate"]), ["jewelRate"] = Dbl(boss["jewelRate"]), ["jewelType"] = Str(boss["jewelType"]),
+				["finderId"] = Str(boss["finder"]) == "player" ? own : Num(boss["finder"]), ["finderName"] = Str(boss["finder"]) == "player" ? own.ToString() : ranks.FirstOrDefault(x => Num(x["playerId"]) == Num(boss["finder"]))?["userName"]?.ToString() ?? Str(boss["finder"]),
+				["winnerId"] = Str(boss["winner"]) == "player" ? own : Num(boss["winner"]), ["isCompleted"] = boss["isCompleted"]?.GetValue<bool>() ?? false,
+				["progress"] = Math.Min(100, ranks.Sum(x => Dbl(x["killRate"])) * 100 / Num(boss["killsToComplete"])),
+				["endTime"] = started.AddMinutes(Num(boss["endMinutesFromNow"])).ToString("o"), ["worldBossRank"] = ranks.First(x => Num(x["playerId"]) == own),
+			};
+		}
+
+		// start: one more battle (UpdatedData for an unknown or completed boss, WorldBossTimeOver once it
+		// ended, OverBattleCount past maxBattle); end: the battle's kill rate.
+		JsonObject SetWorldBossRank(Request r)
+		{
+			JsonObject boss = Boss(r);
+			if (boss == null || (boss["isCompleted"]?.GetValue<bool>() ?? false)) throw new Fail(global::ProtocolError.UpdatedData, "updated data");
+			if (DateTime.UtcNow >= started.AddMinutes(Num(boss["endMinutesFromNow"]))) throw new Fail(global::ProtocolError.WorldBossTimeOver, "time over");
+			BossRanks(r, boss);
+			JsonObject mine = boss["ranks"].AsArray().Select(row => (JsonObject)row).First(row => Num(row["playerId"]) == Num(Account(r)["playerId"]));
+			if (Str(r.body["type"]) == "start")
+			{
+				if (Num(mine["battle"]) >= Num(boss["maxBattle"])) throw new Fail(global::ProtocolError.OverBattleCount, "over battle count");
+				mine["battle"] = Num(mine["battle"]) + 1;
+			}
+			else
+				mine["killRate"] = Dbl(mine["killRate"]) + Dbl(r.body["killRate"]);
+			mine["minutesAgo"] = 0;
+			return new JsonObject();
+		}
+
 		// The ranks of the requested type, best first, with the player's own among them.
 		List<JsonObject> Ranks(Request r)
 		{
@@ -210,6 +279,11 @@ namespace GameServer
 			copy["saveTime"] = DateTime.UtcNow.AddMinutes(-Num(row["minutesAgo"])).ToString("o");
 			copy.Remove("minutesAgo");
 			return copy;
+		}
+
+		static double Dbl(JsonNode n)
+		{
+			return double.Parse(n.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static string Str(JsonNode n)
