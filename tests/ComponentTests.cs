@@ -40,8 +40,8 @@ public class ComponentTests
 	public void FadePanelFadesInAndOutAndLoadsTheScene()
 	{
 		Game.Init();
-		SceneManager.LoadScene("World");
-		var panel = (FadeInOutPanel)Host.Find("FadeInOutPanel");
+		SceneManager.LoadScene("Blank");
+		var panel = Host.Build("FadeInOutPanel", null, new[] { typeof(Image), typeof(FadeInOutPanel) }).GetComponent<FadeInOutPanel>();
 		var image = panel.GetComponent<Image>();
 		bool faded = false;
 		panel.FadeIn(() => faded = true);
@@ -54,7 +54,7 @@ public class ComponentTests
 		Host.RunSeconds(0.6f);
 		Assert.True(panel.gameObject.activeSelf);
 		Assert.Equal(1f, image.canvasRenderer.GetAlpha());
-		Assert.Equal("World", SceneManager.activeSceneName);
+		Assert.Equal("Blank", SceneManager.activeSceneName);
 		Assert.True(Host.RunUntil(() => SceneManager.activeSceneName == "Faded", 2));
 	}
 

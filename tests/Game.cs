@@ -14,6 +14,7 @@ public static class Game
 	static Game()
 	{
 		Host.Setup();
+		SceneManager.Register("Blank", () => { });
 	}
 
 	public static void Init()

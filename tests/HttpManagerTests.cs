@@ -103,7 +103,7 @@ public class HttpManagerTests
 		Assert.True(Host.RunUntil(() => codes.Count == 3));
 		Assert.Equal("http://u/code3.php", Application.lastOpenedURL);
 
-		SceneManager.LoadScene("World");
+		SceneManager.LoadScene("Blank");
 		Send(responder, "code4.php", codes);
 		Assert.True(Host.RunUntil(() => Game.Box() != null));
 		Assert.Equal(0, Time.timeScale);
@@ -112,7 +112,7 @@ public class HttpManagerTests
 		Assert.Equal(1, Time.timeScale);
 		Assert.Equal(3, codes.Count);
 		MFHttpManager.Instance.CancelAll();
-		SceneManager.LoadScene("World");
+		SceneManager.LoadScene("Blank");
 
 		Send(responder, "code5.php", codes);
 		Assert.True(Host.RunUntil(() => Game.Box() != null));
