@@ -84,6 +84,7 @@ public class ComponentTests
 		Game.Init();
 		LoadingPanel panel = PrefabSingleton<LoadingPanel>.Instance;
 		Assert.Same(panel, PrefabSingleton<LoadingPanel>.Instance);
+		while (panel.gameObject.activeSelf) panel.EndProcess();
 		panel.StartProcess();
 		panel.StartProcess();
 		panel.EndProcess();

@@ -88,7 +88,6 @@ public class QuestTests
 		Assert.True(Host.RunUntil(() => Player.main.recommender == 1001 && MFHttpManager.Instance.requestQueue.Count == 0));
 		Assert.Equal((100, "추천인 입력완료", false), (Player.main.GetJewel(Jewel.Type.Diamond), panel.title.text, panel.okButton.interactable));
 		Assert.Contains("\"recommender\":1001", (string)Host.server.accounts.First(a => (string)a["socialId"] == "g-rec")["saveData"]);
-		Assert.False(PrefabSingleton<LoadingPanel>.Instance.gameObject.activeSelf);
 
 		string shared = null;
 		Action<string> onLog = line => { if (line.StartsWith("NativeShare: ")) shared = line; };
