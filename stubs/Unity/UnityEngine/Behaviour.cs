@@ -83,7 +83,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() => Invocation.Cancel(this, null);
         public void CancelInvoke(string methodName) => Invocation.Cancel(this, methodName);
-        public bool IsInvoking(string methodName) => Invocation.all.Exists(i => ReferenceEquals(i.owner, this) && i.name == methodName);
     }
 
     static class Messages

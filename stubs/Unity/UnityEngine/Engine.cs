@@ -45,7 +45,6 @@ namespace UnityEngine
             Time.deltaTime = step * Time.timeScale;
             Time.now += Time.deltaTime;
             Time.unscaledDeltaTime = step;
-            Time.unscaledNow += step;
             Time.frameCount++;
         }
 
@@ -65,21 +64,19 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static double now, unscaledNow;
+        internal static double now;
         public static float time => (float)now;
         public static float deltaTime { get; internal set; } = 1f / 30f;
-        public static float unscaledTime => (float)unscaledNow;
         public static float unscaledDeltaTime { get; internal set; } = 1f / 30f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -110,7 +107,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             var t = systemTypeInstance;

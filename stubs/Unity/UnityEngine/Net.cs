@@ -20,7 +20,6 @@ namespace UnityEngine
         string m_Error;
         Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 
-        public WWW(string url) : this(url, null, null) { }
 
         // GET when postData is null. Content-Type goes on the content, Content-Length is computed, the rest go on the request.
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
@@ -78,7 +77,6 @@ namespace UnityEngine
 
         public string url { get; }
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
         public byte[] bytes => done ? m_Bytes : new byte[0];
         public string text => done ? Encoding.UTF8.GetString(m_Bytes) : "";
         public string error => done ? m_Error : null;

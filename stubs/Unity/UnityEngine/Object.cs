@@ -278,7 +278,6 @@ namespace UnityEngine
             l.Remove(this);
             l.Insert(Math.Clamp(index, 0, l.Count), this);
         }
-        public int GetSiblingIndex() => _parent is null ? 0 : _parent.children.IndexOf(this);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         internal void CopyFrom(Transform o)
