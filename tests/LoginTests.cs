@@ -55,6 +55,11 @@ public class LoginTests
 		Assert.DoesNotContain(requests, l => l.Contains("get_game_datas.php"));
 
 		requests.Clear();
+		AccountManager.Instance.ReLogin();
+		Game.WaitForWorld();
+		Assert.Contains(requests, l => l.Contains("\"socialId\":\"\"") && l.Contains("\"server\":\"s1\""));
+
+		requests.Clear();
 		bool raised = false;
 		AccountManager.LoginSuccessEvent += a => raised = true;
 		AccountManager.Instance.BeginLogin("s1", null);
