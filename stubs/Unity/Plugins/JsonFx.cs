@@ -78,7 +78,6 @@ namespace JsonFx.Json
 		static readonly CultureInfo CI = CultureInfo.InvariantCulture;
 		readonly StringBuilder sb;
 		readonly JsonWriterSettings settings;
-		int depth;
 
 		public JsonWriter(StringBuilder output, JsonWriterSettings settings)
 		{
@@ -107,7 +106,6 @@ namespace JsonFx.Json
 				case decimal m: sb.Append(m.ToString(CI)); return;
 				case IFormattable n when t.IsPrimitive: sb.Append(n.ToString(null, CI)); return;
 			}
-			if (++depth > 100) throw new InvalidOperationException("JsonWriter: nesting deeper than 100 (a reference cycle?) at " + t.FullName);
 			bool first = true;
 			if (v is IDictionary dict)
 			{
@@ -134,7 +132,6 @@ namespace JsonFx.Json
 				}
 				sb.Append('}');
 			}
-			depth--;
 		}
 
 		void Name(string name, ref bool first)

@@ -42,7 +42,7 @@ namespace UnityEngine
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum CommonStatusCodes { SuccessCached = -1, Success = 0, SignInRequired = 4, NetworkError = 7, InternalError = 8, Timeout = 15, Canceled = 16 }
+    public enum CommonStatusCodes { Success = 0, InternalError = 8 }
 }
 
 namespace GooglePlayGames
