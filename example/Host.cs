@@ -53,7 +53,11 @@ public static class Host
 				foreach (UITab tab in g.GetComponent<DungeonList>().tabs) tab.group = group;
 				g.GetComponent<DungeonList>().tabs[0].isOn = true;
 			}, new Dictionary<string, int>() { { "tabs", 3 } });
-			Build("DungeonDetailPanel", canvas, new[] { typeof(DungeonDetailPanel) }, null, new Dictionary<string, int>() { { "heroItems", 5 } }, false);
+			Build("DungeonDetailPanel", canvas, new[] { typeof(DungeonDetailPanel) }, g => {
+				DungeonDetailPanel panel = g.GetComponent<DungeonDetailPanel>();
+				panel.monsterKillText.transform.SetParent(panel.monsterPanel.transform, false);
+				panel.monsterRemainText.transform.SetParent(panel.monsterPanel.transform, false);
+			}, new Dictionary<string, int>() { { "heroItems", 5 } }, false);
 			Build("GradeBoxPanel", canvas, new[] { typeof(GradeBoxPanel) }, null, null, false);
 			Build("SimpleInfoPopup", canvas, new[] { typeof(SimpleInfoPopup) }, null, null, false);
 			Build("BotBlockPanel", canvas, new[] { typeof(BotBlockPanel) }, null, null, false);
@@ -109,7 +113,14 @@ public static class Host
 		Prefab("Prefabs/UI/RecommenderInputPanel", typeof(RecommenderInputPanel));
 		Prefab("Prefabs/UI/WorldBossListItem", typeof(WorldBossListItem), false);
 		foreach (Type type in new[] { typeof(CreatureSprite), typeof(CreatureUI), typeof(DamageText), typeof(DungeonMapItem), typeof(EquipListItem), typeof(HeroListItem), typeof(PvpRankItem), typeof(PvpRewardItem), typeof(WorldBossRankItem) })
-			Build(type.Name, null, new[] { type }, g => PoolingSystem.Register(type.Name, g), new Dictionary<string, int>() { { "skillImages", 3 }, { "rewardImages", 3 }, { "rewardText", 3 } });
+			Build(type.Name, null, new[] { type }, g => {
+				// A hero row's level-up button repeats while held.
+				if (type == typeof(HeroListItem)) Build("LevelUpButton", g.transform, new[] { typeof(Image), typeof(Button) }, b => {
+					b.GetComponent<Button>().onClick.AddListener(g.GetComponent<HeroListItem>().TouchedLevelUp);
+					b.AddComponent<PressedButton>().button = b.GetComponent<Button>();
+				});
+				PoolingSystem.Register(type.Name, g);
+			}, new Dictionary<string, int>() { { "skillImages", 3 }, { "rewardImages", 3 }, { "rewardText", 3 } });
 	}
 
 	/// <summary>
@@ -187,7 +198,7 @@ public static class Host
 	{
 		float end = Time.time + seconds;
 		int frames = 0;
-		while ((Time.time < end || Time.timeScale == 0 && frames < seconds / Engine.step) && !Application.quitRequested)
+		while ((Time.timeScale == 0 ? frames < seconds / Engine.step : Time.time < end) && !Application.quitRequested)
 		{
 			RunFrame();
 			frames++;
@@ -209,13 +220,14 @@ public static class Host
 
 	/// <summary>
 	/// The front-most (newest) active component of that type name, else an inactive one (a panel that a
-	/// button elsewhere opens).
+	/// button elsewhere opens); "Type.N" is the N-th active one in creation order.
 	/// </summary>
 	public static Component Find(string typeName)
 	{
 		Type type = FindType(typeName);
 		if (type == null) return null;
 		UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
+		if (typeName.Contains('.')) return found.Cast<Component>().OrderBy(c => c.GetInstanceID()).ElementAtOrDefault(int.Parse(typeName.Split('.')[1]));
 		if (found.Length == 0) found = Resources.FindObjectsOfTypeAll(type);
 		return found.Cast<Component>().OrderBy(c => c.GetInstanceID()).LastOrDefault();
 	}
@@ -223,7 +235,7 @@ public static class Host
 	static Type FindType(string name)
 	{
 		return AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine") || a == typeof(Component).Assembly)
-			.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsGenericTypeDefinition);
+			.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name.Split('.')[0] && typeof(Component).IsAssignableFrom(t) && !t.IsGenericTypeDefinition);
 	}
 
 	/// <summary>

@@ -5,7 +5,8 @@ using Datas;
 
 /// <summary>
 /// The stage being played: the battle heroes on the left, the stage's monsters on the right. All
-/// enemies dead is a victory with a reward box to open; all heroes dead, or DefeatStage, a defeat.
+/// enemies dead is a victory with a reward box to open; all heroes dead, or DefeatStage, a defeat
+/// (in a dungeon, only when its time runs out).
 /// </summary>
 public class BattleField : SceneSingleton<BattleField>
 {
@@ -58,6 +59,8 @@ public class BattleField : SceneSingleton<BattleField>
 		Player.DieOrLiveCreatureEvent(sprite);
 		if (stageInfo.stage.isEndStage) return;
 		if (GetAllLiveEnemyCount() == 0) VictoryStage();
+		// A dungeon with time left waits for the player: a paid revival goes on with the same fight.
+		else if (GetAllLiveAllyCount() == 0 && stageInfo.stage.stageType == Stage.StageType.Dungeon) Player.DefeatStageEvent(stageInfo.stage);
 		else if (GetAllLiveAllyCount() == 0) DefeatStage();
 	}
 

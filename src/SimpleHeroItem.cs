@@ -11,6 +11,6 @@ public class SimpleHeroItem : MonoBehaviour
 
 	public void Init(Creature hero)
 	{
-		nameText.text = Localization.Format(hero.creatureBase.name) + " Lv." + ((int)hero.atkStat + (int)hero.vitStat);
+		nameText.text = Localization.Format(hero.creatureBase.name) + " Lv." + hero.level;
 	}
 }

@@ -31,6 +31,7 @@ public class DungeonTests
 		Assert.True(panel.gameObject.activeSelf);
 		Assert.Equal((TextAnchor.UpperLeft, 1, true), (panel.allyLayoutGroup.childAlignment, panel.allyLayoutGroup.constraintCount, panel.monsterPanel.activeSelf));
 		Assert.Equal(new[] { true, true, true, false, false }, panel.heroItems.Select(i => i.gameObject.activeSelf));
+		Assert.Equal("기사 Lv.1", panel.heroItems[0].nameText.text);
 		Assert.Equal("완료 보상\n" + new Jewel(Jewel.Type.Gold, 30, "").GetColorTitle(), panel.rewardText.text);
 		Field().rightSideSprites[0].Die();
 		Assert.Equal(("1마리 처치", "남은 몬스터 3"), (panel.monsterKillText.text, panel.monsterRemainText.text));
@@ -47,7 +48,7 @@ public class DungeonTests
 		Assert.Equal(50, Player.main.GetJewel(Jewel.Type.Diamond));
 
 		Field().StartStage(Dungeon(4, Stage.StageType.WorldBoss));
-		Assert.Equal((TextAnchor.UpperCenter, 2, false), (panel.allyLayoutGroup.childAlignment, panel.allyLayoutGroup.constraintCount, panel.monsterPanel.activeSelf));
+		Assert.Equal((TextAnchor.UpperCenter, 2, false), (panel.allyLayoutGroup.childAlignment, panel.allyLayoutGroup.constraintCount, panel.monsterKillText.gameObject.activeInHierarchy));
 	}
 
 	[Fact]

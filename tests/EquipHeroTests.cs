@@ -54,6 +54,24 @@ public class EquipHeroTests
 	}
 
 	[Fact]
+	public void PointsFollowTheUpgradeTablesAndAMonsterCountsNoUnwornEquip()
+	{
+		Game.StartIntro("point-phone", "g-point");
+		Game.WaitForWorld();
+		Creature hero = Player.main.heroes[0], monster = new Creature("M002", Creature.Side.Right);
+		hero.UpStatAtk(2);
+		hero.UpStatVit(3);
+		New("Wpn_G1", true, hero.id);
+		New("Arm_G1", true);
+		Assert.Equal((20 + 2 * 5 + 10 * 1.1, 300 + 3 * 20.0, 80.0), (hero.offensivePoint, hero.defencePoint, monster.defencePoint));
+		UpgradeBase atk = UpgradeBase.GetBase("HeroAtkStat");
+		atk.valueGap = 7;
+		double offensive = hero.offensivePoint;
+		atk.valueGap = 5;
+		Assert.Equal(20 + 2 * 7 + 10 * 1.1, offensive);
+	}
+
+	[Fact]
 	public void SelectionListsTheWornPieceFirstAndEquipsTheChosenOne()
 	{
 		Game.StartIntro("equip-phone", "g-equip");
@@ -124,8 +142,12 @@ public class EquipHeroTests
 		Assert.Equal((100, 1), (Player.main.levelUpGap, gapEvents));
 		var items = battle.scrollRect.content.GetComponentsInChildren<HeroListItem>();
 		Assert.Equal(new[] { "기사 Lv.1", "궁수 Lv.1", "마법사 Lv.1" }, items.Select(i => i.nameText.text));
-		items[0].TouchedLevelUp();
-		Assert.Equal(101, Player.main.heroes[0].level);
+		var held = items[0].GetComponentInChildren<PressedButton>();
+		held.OnDownButton();
+		Host.RunSeconds(0.25f);
+		held.OnCancelButton();
+		Host.RunSeconds(1);
+		Assert.Equal((101, 1), (Player.main.heroes[0].level, Player.main.heroes[1].level));
 
 		int opened = sounds.Count;
 		heroes.tabs[1].isOn = true;

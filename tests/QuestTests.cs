@@ -34,6 +34,9 @@ public class QuestTests
 		DataManager.Instance.mailEvents["QuestEvent"] = new MailData() { rewardValue = 2 };
 		Player.UpdatedMailEvent();
 		Assert.Equal("10 x2", login.rewardValueText.text);
+		Host.Execute("tap QuestListItem.0 TouchedRewardButton");
+		Assert.Equal(("로그인 2회", "1 / 2", false), (login.titleText.text, login.descriptionText.text, login.rewardButton.interactable));
+		Player.main.questValues["QuestDayLogin"] = 3;
 		for (int i = 0; i < 3; i++) login.TouchedRewardButton();
 		DataManager.Instance.mailEvents.Clear();
 		Assert.Equal(60, Player.main.GetJewel(Jewel.Type.Diamond));

@@ -51,7 +51,7 @@ public class WorldBossTests
 		panel.Hide();
 		panel.Show(Boss(1));
 		Assert.True(Host.RunUntil(() => MFHttpManager.Instance.requestQueue.Count == 0));
-		Assert.StartsWith("발견자 1000P\n입장 0 x 10P", panel.pointText.text);
+		Assert.Equal("발견자 1000P\n입장 0 x 10P\n처치 0 x 10P\n[총점 1000P]", panel.pointText.text);
 		Player.main.AddJewel(1000, Jewel.Type.Diamond);
 		var said = new List<string>();
 		for (int battle = 1; battle <= 4; battle++)
@@ -92,7 +92,7 @@ public class WorldBossTests
 		Assert.True(Host.RunUntil(() => MFHttpManager.Instance.requestQueue.Count == 0));
 		var rows = list.scrollRect.content.GetComponentsInChildren<WorldBossRankItem>();
 		string Row(WorldBossRankItem r) => r.nameText.text + " " + r.pointText.text + " " + r.challengeText.text + " " + r.killRateText.text;
-		Assert.Equal(("1", "검객 84P 3입장 1.2처치", "궁사왕 52P 2입장 0.6처치"), (rows[0].rankText.text, Row(rows[0]), Row(rows.Last())));
+		Assert.Equal(("1", "검객 2084P 3입장 1.2처치", "궁사왕 52P 2입장 0.6처치"), (rows[0].rankText.text, Row(rows[0]), Row(rows.Last())));
 		var own = rows.Single(r => r.nameText.text == Player.main.userName);
 		Assert.Equal(((Color)new Color32(0, 234, 255, 255), Color.white, 22), (own.backgroundImage.color, rows[0].backgroundImage.color, rows[0].killRateText.fontSize));
 		list.Hide();
@@ -141,5 +141,8 @@ public class WorldBossTests
 		Assert.Equal((Math.Floor(0.5 * 64 * 1.5), true, false), (Player.main.GetJewel(Jewel.Type.HeroBook), Boss(3).IsRewarded(), result.gameObject.activeSelf));
 		Assert.Equal((Player.EquipBagMax - 9, 5), (Player.main.equips.Count, Player.main.equips.Last().equipBase.grade));
 		Assert.Equal("보상완료", panel.rewardButtonText.text);
+
+		Login("g-boss-result");
+		Assert.False(Boss(3).IsNeedReward());
 	}
 }

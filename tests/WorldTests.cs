@@ -38,6 +38,7 @@ public class WorldTests
 		Input.PressKey(KeyCode.Space);
 		Host.RunFrame();
 		Assert.Equal(0, Time.timeScale);
+		Host.Execute("wait 2");
 		Assert.False(Panel().currentTime.gameObject.activeSelf);
 		Input.PressKey(KeyCode.Space);
 		Host.RunFrame();
@@ -105,30 +106,32 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void HeroesAllDeadOrTimeOverIsADefeatAndResurrectRevivesThem()
+	public void CreaturesHitTheFirstLiveFoeEachSecondUntilASideFallsAndADungeonWaitsForRevival()
 	{
-		Game.StartIntro("debug-device");
+		Game.StartIntro("fight-phone", "g-fight");
 		Game.WaitForWorld();
+		Transform front = SceneSingleton<WorldCanvas>.Instance.frontUI;
+		Assert.True(Host.RunUntil(() => front.GetComponentsInChildren<DamageText>().Length > 0, CreatureSprite.AttackInterval));
+		Assert.Equal(new[] { "20", "30", "35", "8", "8", "8" }, front.GetComponentsInChildren<DamageText>().Select(t => t.text.text));
+		Assert.Equal((0.0, 300.0 - 24), (Field().rightSideSprites[0].creature.hp, Field().leftSideSprites[0].creature.hp));
+		Assert.True(Host.RunUntil(Field().IsExistRewardBox, 40));
+		Assert.Equal((1, 3), (Player.main.topClearStage, Field().GetAllLiveAllyCount()));
+
 		Stage lost = null;
 		Action<Stage> onDefeat = stage => lost = stage;
 		Player.DefeatStageEvent += onDefeat;
-		Stage dungeon = Player.main.GetStage(3);
+		Stage dungeon = Player.main.GetStage(4);
 		dungeon.stageType = Stage.StageType.Dungeon;
 		Field().StartStage(dungeon);
-		foreach (var hero in Field().leftSideSprites) hero.Die();
-		Assert.Same(dungeon, lost);
+		Assert.True(Host.RunUntil(() => lost != null, 30));
+		Assert.Equal((0, false), (Field().GetAllLiveAllyCount(), dungeon.isEndStage));
 		Field().ResurrectAllHero();
-		Assert.Equal(3, Field().GetAllLiveAllyCount());
-
-		lost = null;
-		dungeon = Player.main.GetStage(4);
-		dungeon.stageType = Stage.StageType.Dungeon;
-		Field().StartStage(dungeon);
-		Host.RunSeconds(59);
-		Assert.Null(lost);
-		Host.RunSeconds(1.1f);
+		double dragonHp = Field().rightSideSprites[3].creature.hp;
+		Host.RunSeconds(CreatureSprite.AttackInterval * 3);
+		Assert.True(Field().rightSideSprites[3].creature.hp < dragonHp);
+		Assert.True(Host.RunUntil(() => dungeon.isEndStage, 60));
 		Player.DefeatStageEvent -= onDefeat;
-		Assert.Same(dungeon, lost);
+		Assert.Equal(0, Field().GetAllLiveAllyCount());
 	}
 
 	[Fact]

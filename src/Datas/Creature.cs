@@ -37,15 +37,15 @@ namespace Datas
 			{
 				var worn = new Dictionary<EquipBase.Type, Equip>();
 				foreach (EquipBase.Type type in Enum.GetValues(typeof(EquipBase.Type)))
-					worn[type] = Player.main.equips.Find(equip => equip.equipHeroId == id && equip.equipBase.type == type);
+					worn[type] = Player.main.equips.Find(equip => creatureBase.CanEquip(equip) && equip.equipHeroId == id && equip.equipBase.type == type);
 				return worn;
 			}
 		}
 
 		[JsonFx.Json.JsonIgnore]
-		public double offensivePoint { get { return creatureBase.attack + (int)atkStat * 5 + EquipPoint(Ability.PointType.Attack); } }
+		public double offensivePoint { get { return creatureBase.attack + UpgradeBase.GetBase("HeroAtkStat").GetValue((int)atkStat) + EquipPoint(Ability.PointType.Attack); } }
 		[JsonFx.Json.JsonIgnore]
-		public double defencePoint { get { return creatureBase.hpMax + (int)vitStat * 20 + EquipPoint(Ability.PointType.Defence); } }
+		public double defencePoint { get { return creatureBase.hpMax + UpgradeBase.GetBase("HeroVitStat").GetValue((int)vitStat) + EquipPoint(Ability.PointType.Defence); } }
 		[JsonFx.Json.JsonIgnore]
 		public double explorePoint { get { return EquipPoint(Ability.PointType.Explore); } }
 
@@ -69,7 +69,7 @@ namespace Datas
 			double point = 0;
 			foreach (Equip equip in equipDictionarys.Values)
 				if (equip != null && Ability.GetPointType(equip.equipBase.abilityName) == type)
-					point += equip.equipBase.abilityValue * (1 + equip.level * 0.1);
+					point += equip.equipBase.abilityValue * equip.equipBase.levelUpUpgradeBase.GetValue(equip.level);
 			return point;
 		}
 

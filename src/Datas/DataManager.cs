@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -95,6 +96,12 @@ namespace Datas
 		public void SaveWithServer()
 		{
 			MFHttpManager.Instance.Request(GameManager.GetServerUrl() + "set_save_data.php", SaveParameters(), (NetworkData networkData) => { });
+		}
+
+		public IEnumerator SaveWithServerAtEndOfFrame()
+		{
+			yield return new WaitForEndOfFrame();
+			SaveWithServer();
 		}
 
 		/// <summary>

@@ -110,12 +110,12 @@ namespace Datas
 
 		/// <summary>
 		/// code names the jewel's source (a reward's code) and reason why it was given, for the log;
-		/// isSave saves to the server after adding.
+		/// isSave saves to the server at the end of the frame, with what the caller changes after adding.
 		/// </summary>
 		public void AddJewel(double count, Jewel.Type type, string code = "", string reason = "", bool isSave = false)
 		{
 			jewels[type.ToString()] = GetJewel(type) + count;
-			if (isSave) DataManager.Instance.SaveWithServer();
+			if (isSave) DataManager.Instance.StartCoroutine(DataManager.Instance.SaveWithServerAtEndOfFrame());
 		}
 
 		/// <summary>

@@ -219,10 +219,11 @@ namespace GameServer
 				boss["ranks"].AsArray().Add(mine);
 				ranks.Add(mine);
 			}
+			long finder = Str(boss["finder"]) == "player" ? Num(own["playerId"]) : Num(boss["finder"]);
 			return ranks.Select(row => {
 				JsonObject rank = Row(row);
 				rank["__type"] = "Datas.WorldBossRank";
-				rank["point"] = (long)(Num(row["battle"]) * 10 * Dbl(boss["pointRate"]) + Dbl(row["killRate"]) * 10 * Dbl(boss["pointRate"]));
+				rank["point"] = (long)((Num(row["playerId"]) == finder ? 1000 : 0) * Dbl(boss["pointRate"]) + Num(row["battle"]) * 10 * Dbl(boss["pointRate"]) + Dbl(row["killRate"]) * 10 * Dbl(boss["pointRate"]));
 				return rank;
 			}).ToList();
 		}

@@ -341,7 +341,7 @@ namespace UnityEngine
             {
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
-                case UnityEventBase e: return e.CloneEvent();
+                case UnityEventBase e: return e.CloneEvent(map);
                 case Array a when a.Rank == 1:
                     var ca = (Array)a.Clone();
                     if (!a.GetType().GetElementType().IsValueType)

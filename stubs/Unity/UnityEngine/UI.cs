@@ -11,7 +11,11 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        internal abstract UnityEventBase CloneEvent();
+        internal abstract UnityEventBase CloneEvent(Dictionary<object, object> map);
+
+        // A listener on an object of the cloned hierarchy calls its clone, as a saved (persistent) listener does.
+        internal static T Remap<T>(T call, Dictionary<object, object> map) where T : Delegate =>
+            call.Target != null && map.TryGetValue(call.Target, out var clone) ? (T)Delegate.CreateDelegate(typeof(T), clone, call.Method) : call;
     }
 
     [Serializable]
@@ -22,10 +26,10 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-        internal override UnityEventBase CloneEvent()
+        internal override UnityEventBase CloneEvent(Dictionary<object, object> map)
         {
             var e = (UnityEvent)MemberwiseClone();
-            e.calls = new List<UnityAction>(calls);
+            e.calls = calls.ConvertAll(c => Remap(c, map));
             return e;
         }
     }
@@ -38,10 +42,10 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
-        internal override UnityEventBase CloneEvent()
+        internal override UnityEventBase CloneEvent(Dictionary<object, object> map)
         {
             var e = (UnityEvent<T0>)MemberwiseClone();
-            e.calls = new List<UnityAction<T0>>(calls);
+            e.calls = calls.ConvertAll(c => Remap(c, map));
             return e;
         }
     }
