@@ -38,8 +38,12 @@ public class BuyButton : MonoBehaviour
 		});
 	}
 
+	/// <summary>
+	/// Asks only when the player holds the price; otherwise shows the shortage box and onClose does not run.
+	/// </summary>
 	public void ShowConfirmMsgBox(string question, Action<bool> onClose)
 	{
+		if (!CanPay()) return;
 		MFMsgBox.ShowOkCancel(question + "\n" + PriceTitle(), string.Empty, onClose);
 	}
 
@@ -51,15 +55,17 @@ public class BuyButton : MonoBehaviour
 		Pay();
 	}
 
+	bool CanPay()
+	{
+		if (Player.main.GetJewel(upgradeBase.jewelType) >= upgradeBase.GetLvUpPrice(-1)) return true;
+		MFMsgBox.Show(Localization.Format("{0}이(가) 부족합니다.", new Jewel(upgradeBase.jewelType, 0, string.Empty).GetName()));
+		return false;
+	}
+
 	bool Pay()
 	{
-		double price = upgradeBase.GetLvUpPrice(-1);
-		if (Player.main.GetJewel(upgradeBase.jewelType) < price)
-		{
-			MFMsgBox.Show(Localization.Format("{0}이(가) 부족합니다.", new Jewel(upgradeBase.jewelType, 0, string.Empty).GetName()));
-			return false;
-		}
-		Player.main.AddJewel(-price, upgradeBase.jewelType, upgradeBase.code, reason: "Buy");
+		if (!CanPay()) return false;
+		Player.main.AddJewel(-upgradeBase.GetLvUpPrice(-1), upgradeBase.jewelType, upgradeBase.code, reason: "Buy");
 		upgradeBase.LevelUp();
 		priceText.text = PriceTitle();
 		return true;

@@ -52,6 +52,11 @@ public class WorldBossTests
 		panel.Show(Boss(1));
 		Assert.True(Host.RunUntil(() => MFHttpManager.Instance.requestQueue.Count == 0));
 		Assert.Equal("발견자 1000P\n입장 0 x 10P\n처치 0 x 10P\n[총점 1000P]", panel.pointText.text);
+		panel.battleButton.TouchedButton();
+		Assert.Equal(("다이아이(가) 부족합니다.", 0), (Game.Box().messageText.text, MFHttpManager.Instance.requestQueue.Count));
+		Game.Close(true);
+		Host.RunSeconds(1);
+		Assert.Equal((0, Stage.StageType.Expedition), (Boss(1).worldBossRank.battle, SceneSingleton<BattleField>.Instance.stageInfo.stage.stageType));
 		Player.main.AddJewel(1000, Jewel.Type.Diamond);
 		var said = new List<string>();
 		for (int battle = 1; battle <= 4; battle++)
