@@ -71,7 +71,7 @@ public class AccountManager : Singleton<AccountManager>
         // sent.
         if (isLogin == true)
         {
-            UpdateProgress = null;
+            this.UpdateProgress = null;
             LoginSuccessEvent(account);
             return;
         }

@@ -114,8 +114,9 @@ public class DebugPanel : MonoBehaviour {
 		while (true) {
 			yield return new WaitForSeconds(3f);
 			List<Creature> heros = Player.main.GetHeroes(Creature.Type.Battle);
-			// The modulo keeps the index in range even if the hero list shrinks; an empty list
-			// would divide by zero.
+			// The modulo keeps the index in range even if the hero list shrinks; with no battle hero
+			// the turn is skipped.
+			if (heros.Count == 0) continue;
 			Creature hero = heros[targetHeroIndex % heros.Count];
 			
 			UpgradeBase atkBase = (UpgradeBase)UpgradeBase.GetBase("HeroAtkStat").DeepCopy();

@@ -138,9 +138,7 @@ public class DungeonDetailPanel : SceneSingleton<DungeonDetailPanel> {
 		// Revival is offered only outside world boss, when every ally is dead and either there is
 		// no time limit or time is left.
 		if (stage.stageType != Stage.StageType.WorldBoss && SceneSingleton<BattleField>.Instance.GetAllLiveAllyCount() == 0) {
-			if (SceneSingleton<BattleField>.Instance.stageInfo.limitTime == 0 || SceneSingleton<BattleField>.Instance.stageInfo.currentTime > 0) {
-				retryButton.gameObject.SetActive(true);
-			}
+			retryButton.gameObject.SetActive(SceneSingleton<BattleField>.Instance.stageInfo.limitTime == 0 || SceneSingleton<BattleField>.Instance.stageInfo.currentTime > 0);
 		} else {
 			retryButton.gameObject.SetActive(false);
 		}

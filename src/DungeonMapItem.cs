@@ -26,6 +26,7 @@ public class DungeonMapItem : MonoBehaviour {
 		DungeonMapItem dmi = dungeonMapGameObject.GetComponent<DungeonMapItem>();
 		dmi.stage = stage;
 		List<Creature> creatures = stage.CreateBosses();
+		dmi.bossCreature = null;
 		if (creatures.Count > 0) {
 			dmi.bossCreature = creatures[0];
 		}
@@ -86,7 +87,7 @@ public class DungeonMapItem : MonoBehaviour {
 			int skillCount = 0;
 			// Skills with no base are skipped, so icon slots are filled in order with no gaps and
 			// may then sit at a different index than their skill code.
-			for (int i = 0; i < bossCreature.passiveSkillCodes.Count && i < skillImages.Count; i++) {
+			for (int i = 0; bossCreature != null && i < bossCreature.passiveSkillCodes.Count && i < skillImages.Count; i++) {
 				string skillCode = (string)bossCreature.passiveSkillCodes[i];
 				SkillBase skillBase = SkillBase.GetBase(skillCode);
 				if (skillBase != null) {
@@ -100,9 +101,8 @@ public class DungeonMapItem : MonoBehaviour {
 	}
 
 	public void TouchedIcon(int index) {
-		// The index is a position in the boss's skill code list, which matches the icon slot only
-		// while no earlier skill was skipped.
-		string skillCode = (string)bossCreature.passiveSkillCodes[index];
+		// The index is an icon slot, so it counts only the skills that have a base, as UpdateUI does.
+		string skillCode = (string)bossCreature.passiveSkillCodes.FindAll((code) => SkillBase.GetBase(code) != null)[index];
 		SkillBase skillBase = SkillBase.GetBase(skillCode);
 		if (skillBase != null) {
 			SceneSingleton<SimpleInfoPopup>.Instance.Show(skillImages[index].transform.position, skillImages[index].sprite, title.text, skillBase.GetDescription(), title.color);

@@ -13,6 +13,7 @@ public class FadeInOutPanel : MonoBehaviour
 {
 	private Image fadeImage;
 	private System.Action FadeEndEvent=()=>{};
+	private Coroutine setActiveCoroutine;
 
 	void Awake () {
 		fadeImage = GetComponent<Image>();
@@ -31,7 +32,8 @@ public class FadeInOutPanel : MonoBehaviour
 		fadeImage.enabled = true;
 		fadeImage.canvasRenderer.SetAlpha(1f);
 		fadeImage.CrossFadeAlpha(0f, 0.5f, false);
-		StartCoroutine(StartSetActive(false));
+		if (setActiveCoroutine != null) StopCoroutine(setActiveCoroutine);
+		setActiveCoroutine = StartCoroutine(StartSetActive(false));
 	}
 
 	/// <summary>
@@ -62,13 +64,14 @@ public class FadeInOutPanel : MonoBehaviour
 	}
 
 	public void FadeOut(System.Action fadeEndEvent){
-		// Each fade overwrites FadeEndEvent, so an earlier fade's pending coroutine invokes the
-		// newer callback.
+		// Each fade stops the earlier fade's pending coroutine, so only the newest fade sets the
+		// active state and runs its callback.
 		FadeEndEvent = fadeEndEvent;
 		gameObject.SetActive(true);
 		fadeImage.enabled = true;
 		fadeImage.canvasRenderer.SetAlpha(0f);
 		fadeImage.CrossFadeAlpha(1f, 0.5f, false);
-		StartCoroutine(StartSetActive(true));
+		if (setActiveCoroutine != null) StopCoroutine(setActiveCoroutine);
+		setActiveCoroutine = StartCoroutine(StartSetActive(true));
 	}
 }

@@ -131,11 +131,11 @@ public class GradeBoxPanel : SceneSingleton<GradeBoxPanel>
 
 	public void TouchedCloseButton()
 	{
-		// Cards are hidden but equipCards is never cleared, so it keeps growing across openings.
 		for (int i = 0; i < equipCards.Count; i++)
 		{
 			equipCards[i].Hide(true);
 		}
+		equipCards.Clear();
 		gameObject.SetActive(false);
 	}
 }

@@ -311,6 +311,8 @@ public class MFHttpManager : Singleton<MFHttpManager>
 				}
 				requestInfo.www.Dispose();
 			}
+			else
+				yield break;
 		}
 		// Codes 1–99 are server-driven popups. Codes 100–999 pass to the callback unchanged. Codes
 		// -1000 and -1001 offer a retry when needRetry is set.

@@ -74,6 +74,7 @@ public class WorldBossDetailPanel : SceneSingleton<WorldBossDetailPanel> {
             });
 
             StartCoroutine(StartUpdateWorldBoss());
+            StartCoroutine(StartTimeChecker());
         }
     }
 
@@ -272,7 +273,9 @@ public class WorldBossDetailPanel : SceneSingleton<WorldBossDetailPanel> {
                     PrefabSingleton<LoadingPanel>.Instance.EndProcess();
                 });
             }
-            PrefabSingleton<LoadingPanel>.Instance.EndProcess();
+            else {
+                PrefabSingleton<LoadingPanel>.Instance.EndProcess();
+            }
         });
     }
 

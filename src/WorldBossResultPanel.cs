@@ -26,7 +26,7 @@ public class WorldBossResultPanel : MonoBehaviour {
 
         whiteImage.gameObject.SetActive(false);
 
-        if(worldBossInfo.isCompleted != true || worldBossInfo.IsRewarded()) {
+        if(worldBossInfo.isCompleted != true) {
             UpdateUI(true);
         }
         else {
@@ -53,7 +53,13 @@ public class WorldBossResultPanel : MonoBehaviour {
                     worldBossRanks.Add((Datas.WorldBossRank)rank);
                 }
 
-                StartCoroutine(StartWinnerDice());
+                // A reward already taken shows its winner at once, without the draw.
+                if (worldBossInfo.IsRewarded()) {
+                    UpdateUI(true);
+                }
+                else {
+                    StartCoroutine(StartWinnerDice());
+                }
             }
             else {
                 MFMsgBox.Show(Localization.Format("서버에 접속할 수 없습니다. 네트웍 연결을 확인해 주세요."));

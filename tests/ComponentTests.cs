@@ -56,6 +56,12 @@ public class ComponentTests
 		Assert.Equal(1f, image.canvasRenderer.GetAlpha());
 		Assert.Equal("Blank", SceneManager.activeSceneName);
 		Assert.True(Host.RunUntil(() => SceneManager.activeSceneName == "Faded", 2));
+
+		panel = Host.Build("FadeInOutPanel", null, new[] { typeof(Image), typeof(FadeInOutPanel) }).GetComponent<FadeInOutPanel>();
+		panel.FadeIn(() => { });
+		Host.RunSeconds(0.2f);
+		panel.FadeOut("Blank");
+		Assert.True(Host.RunUntil(() => SceneManager.activeSceneName == "Blank", 2));
 	}
 
 	[Fact]

@@ -46,6 +46,11 @@ public class DungeonTests
 		Assert.Equal(3, Field().GetAllLiveAllyCount());
 		Assert.False(panel.retryButton.gameObject.activeSelf);
 		Assert.Equal(50, Player.main.GetJewel(Jewel.Type.Diamond));
+		foreach (var hero in Field().leftSideSprites) hero.Die();
+		Assert.True(panel.retryButton.gameObject.activeSelf);
+		Field().stageInfo.currentTime = 0.01f;
+		Host.RunFrame();
+		Assert.False(panel.retryButton.gameObject.activeSelf);
 
 		Field().StartStage(Dungeon(4, Stage.StageType.WorldBoss));
 		Assert.Equal((TextAnchor.UpperCenter, 2, false), (panel.allyLayoutGroup.childAlignment, panel.allyLayoutGroup.constraintCount, panel.monsterKillText.gameObject.activeInHierarchy));
@@ -131,6 +136,12 @@ public class DungeonTests
 		Player.RewardedStageEvent(stage);
 		Assert.Equal("STAGE 1 <color=#FFFFFF>[CLEAR]</color>", item.title.text);
 		Assert.False(item.rewardText.gameObject.activeSelf || item.bossTransform.gameObject.activeSelf);
+
+		item.gameObject.DestroyAPS();
+		Stage bossless = Dungeon(3);
+		bossless.bossCodes.Clear();
+		Assert.Same(item, DungeonMapItem.Create(bossless, SceneSingleton<UICanvas>.Instance.transform));
+		Assert.DoesNotContain(item.skillImages, i => i.gameObject.activeSelf);
 	}
 
 	[Fact]

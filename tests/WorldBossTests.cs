@@ -52,6 +52,9 @@ public class WorldBossTests
 		panel.Show(Boss(1));
 		Assert.True(Host.RunUntil(() => MFHttpManager.Instance.requestQueue.Count == 0));
 		Assert.Equal("발견자 1000P\n입장 0 x 10P\n처치 0 x 10P\n[총점 1000P]", panel.pointText.text);
+		string remain = panel.timeText.text;
+		Host.RunSeconds(1.5f);
+		Assert.NotEqual(remain, panel.timeText.text);
 		panel.battleButton.TouchedButton();
 		Assert.Equal(("다이아이(가) 부족합니다.", 0), (Game.Box().messageText.text, MFHttpManager.Instance.requestQueue.Count));
 		Game.Close(true);
@@ -149,5 +152,10 @@ public class WorldBossTests
 
 		Login("g-boss-result");
 		Assert.False(Boss(3).IsNeedReward());
+		panel = SceneSingleton<WorldBossDetailPanel>.Instance;
+		panel.Show(Boss(3));
+		panel.TouchedRewardButton();
+		Assert.True(Host.RunUntil(() => MFHttpManager.Instance.requestQueue.Count == 0));
+		Assert.Equal((Player.main.userName, "닫힘"), (panel.resultPanel.winnerText.text, panel.resultPanel.rewardButtonText.text));
 	}
 }

@@ -21,7 +21,7 @@ namespace UnityEngine
         Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 
 
-        // GET when postData is null. Content-Type goes on the content, Content-Length is computed, the rest go on the request.
+        // GET when postData is null. Content-Type and Content-Length go on the content, the rest go on the request.
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -37,8 +37,11 @@ namespace UnityEngine
                 if (headers != null)
                     foreach (var h in headers)
                     {
-                        if (h.Key.Equals("Content-Length", StringComparison.OrdinalIgnoreCase)) continue;
-                        if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
+                        if (h.Key.Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
+                        {
+                            if (req.Content != null) req.Content.Headers.ContentLength = long.Parse(h.Value);
+                        }
+                        else if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
                         {
                             if (req.Content == null) continue;
                             req.Content.Headers.Remove("Content-Type");
