@@ -395,21 +395,21 @@ public class AccountManager : Singleton<AccountManager>
 				{
                     // The tables are locked before they are saved to the cache and before they are
                     // loaded.
-                    foreach (var ub in networkData.items["upgradeBases"] as Datas.UpgradeBase[])
+                    foreach (var upgradeBase in networkData.items["upgradeBases"] as Datas.UpgradeBase[])
 					{
-						ub.LockProperties();
+						upgradeBase.LockProperties();
                     }
-					foreach (var ub in networkData.items["skillBases"] as Datas.SkillBase[])
+					foreach (var skillBase in networkData.items["skillBases"] as Datas.SkillBase[])
 					{
-						ub.LockProperties();
+						skillBase.LockProperties();
 					}
-					foreach (var ub in networkData.items["equipBases"] as Datas.EquipBase[])
+					foreach (var equipBase in networkData.items["equipBases"] as Datas.EquipBase[])
 					{
-						ub.LockProperties();
+						equipBase.LockProperties();
 					}
-					foreach (var ub in networkData.items["creatureBases"] as Datas.CreatureBase[])
+					foreach (var creatureBase in networkData.items["creatureBases"] as Datas.CreatureBase[])
                     {
-						ub.LockProperties();
+						creatureBase.LockProperties();
                     }
 					Datas.DataManager.SaveJson(dataFileName, networkData, dataFileName);
                     LoadGameData(networkData);

@@ -42,9 +42,9 @@ public class DungeonDetailPanel : SceneSingleton<DungeonDetailPanel> {
 		gameObject.SetActive(true);
 		// Revive price for this dungeon grade, taken from a copy with its level set to 0 so the
 		// shared base data is left unchanged.
-		UpgradeBase UpgradeBase = (UpgradeBase)UpgradeBase.GetBase("RetryDungeon" + stage.grade).DeepCopy();
-		UpgradeBase.individualLevel = 0;
-		retryButton.Init(UpgradeBase, () => {
+		UpgradeBase upgradeBase = (UpgradeBase)UpgradeBase.GetBase("RetryDungeon" + stage.grade).DeepCopy();
+		upgradeBase.individualLevel = 0;
+		retryButton.Init(upgradeBase, () => {
 			retryButton.ConfirmQuestionWithAfterAction(Localization.Format("모든 용사를 즉시 부활하시겠습니까?"), () => {
 				SceneSingleton<BattleField>.Instance.ResurrectAllHero();
 				retryButton.gameObject.SetActive(false);

@@ -32,7 +32,7 @@ public class MFHttpManager : Singleton<MFHttpManager>
 	/// <summary>
 	/// Lives only in memory. Permanent entries go to ObscuredPrefs instead.
 	/// </summary>
-	private Dictionary<string, string> impermamentCache = new Dictionary<string, string>();
+	private Dictionary<string, string> impermanentCache = new Dictionary<string, string>();
 	public Dictionary<string, string> commonHeaders = new Dictionary<string, string>();
 
 	protected MFHttpManager()
@@ -186,9 +186,9 @@ public class MFHttpManager : Singleton<MFHttpManager>
 		{
 			if(requestQueue.Count > 0)
 			{
-				var pair = ((RequestInfo)requestQueue.Peek());
+				var requestInfo = (RequestInfo)requestQueue.Peek();
 				
-				pair.Cancel();
+				requestInfo.Cancel();
 			}
 			
 			requestQueue.Clear();
@@ -225,8 +225,8 @@ public class MFHttpManager : Singleton<MFHttpManager>
 			if(requestInfo.cachePolicy == MFHttpManager.CachePolicy.Permanent){
 				res = ObscuredPrefs.GetString(key, string.Empty);
 			}
-			else if(requestInfo.cachePolicy == MFHttpManager.CachePolicy.Impermanent && this.impermamentCache.ContainsKey(key) == true){
-				res = this.impermamentCache[key];
+			else if(requestInfo.cachePolicy == MFHttpManager.CachePolicy.Impermanent && this.impermanentCache.ContainsKey(key) == true){
+				res = this.impermanentCache[key];
 			}
 			
 			if(res.Length>0)
@@ -306,7 +306,7 @@ public class MFHttpManager : Singleton<MFHttpManager>
 						ObscuredPrefs.SetString(key, requestInfo.www.text);
 					}
 					else if(requestInfo.cachePolicy == MFHttpManager.CachePolicy.Impermanent){
-						this.impermamentCache[key] = requestInfo.www.text;
+						this.impermanentCache[key] = requestInfo.www.text;
 					}
 				}
 				requestInfo.www.Dispose();

@@ -9,7 +9,7 @@ public class SceneSingleton<T> : MonoBehaviour where T : MonoBehaviour{
 	private static T _instance;
 	private static bool applicationIsQuitting = false;
 	
-	public static T PrepareInsance(){
+	public static T PrepareInstance(){
 		
 		lock(_lock)
 		{
@@ -56,7 +56,7 @@ public class SceneSingleton<T> : MonoBehaviour where T : MonoBehaviour{
 	{
 		get
 		{
-			return PrepareInsance();
+			return PrepareInstance();
 		}
 	}
 	

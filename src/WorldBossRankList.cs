@@ -96,8 +96,8 @@ public class WorldBossRankList : SceneSingleton<WorldBossRankList>, IPressedBack
         var ranks = ranksDictionary[infoId];
 
         for (int i = 0; i < ranks.Count; i++) {
-            var wpi = WorldBossRankItem.Create(scrollRect.content, ranks[i], i + 1);
-            wpi.transform.SetSiblingIndex(i);
+            var rankItem = WorldBossRankItem.Create(scrollRect.content, ranks[i], i + 1);
+            rankItem.transform.SetSiblingIndex(i);
         }
     }
 
