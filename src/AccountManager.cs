@@ -216,10 +216,10 @@ public class AccountManager : Singleton<AccountManager>
             (NetworkData networkData) => 
             {
                 // The id is reset first, so every failed or rejected response leaves it at 0.
-                account.id = System.Convert.ToInt64(0L);
+                account.id = 0L;
 				if (networkData != null)
 				{
-					if (networkData.errorCode == 0)
+					if (networkData.errorCode == ErrorCode.None)
 					{
 						account.id = System.Convert.ToInt64(networkData.items["accountId"]);
 						account.debug = System.Convert.ToInt32(networkData.items["debug"]);
@@ -321,7 +321,7 @@ public class AccountManager : Singleton<AccountManager>
 		MFHttpManager.Instance.Request(GameManager.GetServerUrl() + "get_ver.php", new Dictionary<string, object>(),
 			(NetworkData networkData) =>
 			{
-				if (networkData != null && networkData.errorCode == 0)
+				if (networkData != null && networkData.errorCode == ErrorCode.None)
 				{
 					localDataVersion = networkData.items["localDataVersion"].ToString();
 					gameDataVersion = networkData.items["gameDataVersion"].ToString();
@@ -349,7 +349,7 @@ public class AccountManager : Singleton<AccountManager>
 			new Dictionary<string, object>() { { "localDataVersion", localDataVersion }, { "versionName", GameManager.Instance.buildInfo.versionName } },
 			(NetworkData networkData) =>
 			{
-				if (networkData != null && networkData.errorCode == 0)
+				if (networkData != null && networkData.errorCode == ErrorCode.None)
 				{
                     Localization.SetLocalizations(networkData.items["localizations"] as Dictionary<string, object>[]);
 					AfterAction(true);
@@ -391,7 +391,7 @@ public class AccountManager : Singleton<AccountManager>
 					new Dictionary<string, object>() { { "gameDataVersion", gameDataVersion }, { "versionName", GameManager.Instance.buildInfo.versionName } },
 			(NetworkData networkData) =>
 			{
-				if (networkData != null && networkData.errorCode == 0)
+				if (networkData != null && networkData.errorCode == ErrorCode.None)
 				{
                     // The tables are locked before they are saved to the cache and before they are
                     // loaded.

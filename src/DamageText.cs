@@ -68,11 +68,11 @@ public class DamageText : MonoBehaviour {
 		// 0.7 speed.
 		if (damage < 0) {
 			speed = 0.7f;
-			text += "+" + ((string)CurrencyConverter.ToExtensionCurrencyString(-damage));
+			text += "+" + CurrencyConverter.ToExtensionCurrencyString(-damage);
 			color = HealColor;
 		} else {
 			speed = 1f;
-			text += (string)CurrencyConverter.ToExtensionCurrencyString(damage);
+			text += CurrencyConverter.ToExtensionCurrencyString(damage);
 			if (isCritical) {
 				if (creature.side == Creature.Side.Left) {
 					color = LeftSideCriticalDamageColor;

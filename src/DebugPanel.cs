@@ -31,12 +31,12 @@ public class DebugPanel : MonoBehaviour {
 	/// </summary>
 	void CreateCard(int grade) {
 		EquipBase equipBase = EquipBase.GetRandomEquipBase(grade, new List<EquipBase.Type>() { EquipBase.Type.Wpn, EquipBase.Type.Arm, EquipBase.Type.Acc });
-		Equip equip = new Equip(equipBase, UnityEngine.Random.Range(1, (int)equipBase.levelUpUpgradeBase.maxLevel + 1), 1000);
+		Equip equip = new Equip(equipBase, UnityEngine.Random.Range(1, equipBase.levelUpUpgradeBase.maxLevel + 1), 1000);
 		EquipCard.Create(equip, new Vector2(UnityEngine.Random.value * 4 - 2, UnityEngine.Random.value * 4 - 2), UICanvas.Instance.transform, EquipCard.OpenType.Show);
 	}
 
 	void CreateCard(EquipBase equipBase, Vector2 positionRate) {
-		Equip equip = new Equip(equipBase, UnityEngine.Random.Range(1, (int)equipBase.levelUpUpgradeBase.maxLevel + 1), 1000);
+		Equip equip = new Equip(equipBase, UnityEngine.Random.Range(1, equipBase.levelUpUpgradeBase.maxLevel + 1), 1000);
 		EquipCard card = EquipCard.Create(equip, positionRate, UICanvas.Instance.transform, EquipCard.OpenType.Show);
 		card.transform.localScale = new Vector3(0.3f, 0.3f, 0.4f);
 	}

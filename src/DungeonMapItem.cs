@@ -88,7 +88,7 @@ public class DungeonMapItem : MonoBehaviour {
 			// Skills with no base are skipped, so icon slots are filled in order with no gaps and
 			// may then sit at a different index than their skill code.
 			for (int i = 0; bossCreature != null && i < bossCreature.passiveSkillCodes.Count && i < skillImages.Count; i++) {
-				string skillCode = (string)bossCreature.passiveSkillCodes[i];
+				string skillCode = bossCreature.passiveSkillCodes[i];
 				SkillBase skillBase = SkillBase.GetBase(skillCode);
 				if (skillBase != null) {
 					skillImages[skillCount].gameObject.SetActive(true);
@@ -102,7 +102,7 @@ public class DungeonMapItem : MonoBehaviour {
 
 	public void TouchedIcon(int index) {
 		// The index is an icon slot, so it counts only the skills that have a base, as UpdateUI does.
-		string skillCode = (string)bossCreature.passiveSkillCodes.FindAll((code) => SkillBase.GetBase(code) != null)[index];
+		string skillCode = bossCreature.passiveSkillCodes.FindAll((code) => SkillBase.GetBase(code) != null)[index];
 		SkillBase skillBase = SkillBase.GetBase(skillCode);
 		if (skillBase != null) {
 			SceneSingleton<SimpleInfoPopup>.Instance.Show(skillImages[index].transform.position, skillImages[index].sprite, title.text, skillBase.GetDescription(), title.color);

@@ -17,7 +17,7 @@ public class GradeBoxPanel : SceneSingleton<GradeBoxPanel>
 	{
 		List<Datas.Equip> newEquips = new List<Datas.Equip>();
 
-		var failCount = (int)Datas.Player.main.gradeBoxFailCounts[baseGrade];
+		var failCount = Datas.Player.main.gradeBoxFailCounts[baseGrade];
 		var upgradeBase = Datas.UpgradeBase.GetBase("StoreGrade" + baseGrade + "Box");
 
 		double upLevelBasicRate = upgradeBase.GetValue(-1.0);

@@ -77,7 +77,7 @@ public class HeroBattleList : MonoBehaviour
 			else
 				Player.main.levelUpGap = 100;
 
-			Player.UpdatedLevelUpGapEvent((int)Player.main.levelUpGap);
+			Player.UpdatedLevelUpGapEvent(Player.main.levelUpGap);
 		}
 	}
 

@@ -270,7 +270,7 @@ public class MFHttpManager : Singleton<MFHttpManager>
 						var jsonReader = new JsonReader(requestInfo.www.text, settings);
 						networkData = jsonReader.Deserialize<NetworkData>();
 
-						if(networkData == null || networkData == null)
+						if(networkData == null)
 							throw new System.Exception("JsonParsingError");
 						if(VerifySubToken(requestInfo) == false)
 							throw new System.Exception("VerifyTokenError");
@@ -299,7 +299,7 @@ public class MFHttpManager : Singleton<MFHttpManager>
 				}
 				
 				// 에러가 아닌 경우 그리고 캐싱을 요청한 경우
-				if(networkData.errorCode == 0 && requestInfo.cachePolicy != MFHttpManager.CachePolicy.None)
+				if(networkData.errorCode == ErrorCode.None && requestInfo.cachePolicy != MFHttpManager.CachePolicy.None)
 				{
 					string key = requestInfo.url + requestInfo.json;
 					if(requestInfo.cachePolicy == MFHttpManager.CachePolicy.Permanent){
@@ -316,7 +316,7 @@ public class MFHttpManager : Singleton<MFHttpManager>
 		}
 		// Codes 1–99 are server-driven popups. Codes 100–999 pass to the callback unchanged. Codes
 		// -1000 and -1001 offer a retry when needRetry is set.
-		if(networkData.errorCode != 0)
+		if(networkData.errorCode != ErrorCode.None)
 		{
 			string apiStr = requestInfo.url;
 			string[] splitedStr = requestInfo.url.Split(new char[]{'/'}, StringSplitOptions.RemoveEmptyEntries);

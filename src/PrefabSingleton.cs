@@ -46,7 +46,7 @@ public class PrefabSingleton<T> : MonoBehaviour where T : MonoBehaviour {
 					// component.
 					GameObject prefab = (GameObject)Resources.Load("Prefabs/" + typeof(T).Name, typeof(GameObject));
 					
-					GameObject singleton = prefab != null ? (GameObject)GameObject.Instantiate(prefab) : null;
+					GameObject singleton = prefab != null ? GameObject.Instantiate(prefab) : null;
 					if(singleton != null)
 					{
 						DontDestroyOnLoad(singleton);

@@ -22,7 +22,7 @@ public class PvpRankItem : MonoBehaviour
     {
 		var prefab = PoolingSystem.Instance.InstantiateAPS("PvpRankItem");
         var item = prefab.GetComponent<PvpRankItem>();
-        item.icon.sprite = SceneSingleton<ResourceManager>.Instance.GetRankBadge((int)rank.rank);
+        item.icon.sprite = SceneSingleton<ResourceManager>.Instance.GetRankBadge(rank.rank);
         item.rankText.text = rank.rank.ToString();
         item.nameText.text = rank.userName;
         item.pointText.text = Localization.Format("{0}점", rank.point);

@@ -21,11 +21,11 @@ public class PvpRewardItem : MonoBehaviour
         var prefab = PoolingSystem.Instance.InstantiateAPS("PvpRewardItem");
         var item = prefab.GetComponent<PvpRewardItem>();
 
-        item.icon.sprite = SceneSingleton<ResourceManager>.Instance.GetRankBadge((int)rankReward.rank);
+        item.icon.sprite = SceneSingleton<ResourceManager>.Instance.GetRankBadge(rankReward.rank);
 
         // A single rank shows "N위"; a rate band shows a percentage, for example a rankTo of 0.05
         // shows "상위 5%"; any other band shows "from~to위".
-        if ((float)rankReward.rank == (float)rankReward.rankTo)
+        if (rankReward.rank == rankReward.rankTo)
             item.rankText.text = Localization.Format("{0}위", rankReward.rank);
         else if (rankReward.isRate)
             item.rankText.text = Localization.Format("상위 {0}%", UnityEngine.Mathf.Round(rankReward.rankTo*100));

@@ -95,7 +95,7 @@ public class QuestListItem : UnityEngine.MonoBehaviour
             // A "QuestEvent" mail event adds a multiplier note to the reward, but only for daily
             // quests.
             if (upgradeBase.code.StartsWith("QuestDay") && Singleton<DataManager>.Instance.mailEvents.TryGetValue("QuestEvent", out mailData))
-                rewardValueText.text += " x" + (int)mailData.rewardValue;
+                rewardValueText.text += " x" + mailData.rewardValue;
 
             rewardButton.gameObject.SetActive(true);
         }

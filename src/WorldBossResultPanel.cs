@@ -84,7 +84,7 @@ public class WorldBossResultPanel : MonoBehaviour {
                 isEndFirstLooping = true;
             }
 
-            float killRate = (float)worldBossRanks[i].killRate;
+            float killRate = worldBossRanks[i].killRate;
             float delay = killRate/30;
 
             totaltime += delay;

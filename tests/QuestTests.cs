@@ -10,7 +10,7 @@ public class QuestTests
 {
 	static List<QuestListItem> Rows(string list)
 	{
-		return ((Component)Resources.FindObjectsOfTypeAll<QuestList>()[0]).transform.Find(list + "/content").GetComponentsInChildren<QuestListItem>(true).ToList();
+		return Resources.FindObjectsOfTypeAll<QuestList>()[0].transform.Find(list + "/content").GetComponentsInChildren<QuestListItem>(true).ToList();
 	}
 
 	[Fact]

@@ -30,7 +30,7 @@ namespace Datas
 		public void UpdateWorldBossDatas(int retryCount, Action<int> afterUpdate = null)
 		{
 			MFHttpManager.Instance.Request(GameManager.GetServerUrl() + "get_world_boss_infos.php", new Dictionary<string, object>(), (NetworkData networkData) => {
-				if (networkData.errorCode == 0)
+				if (networkData.errorCode == ErrorCode.None)
 				{
 					worldBossInfos = new List<WorldBossInfo>(((object[])networkData.items["worldBossInfos"]).Cast<WorldBossInfo>());
 					worldBossUpdateDateTime = DateTime.UtcNow;
@@ -117,7 +117,7 @@ namespace Datas
 		void SendSave(Action afterSaved)
 		{
 			MFHttpManager.Instance.Request(GameManager.GetServerUrl() + "set_save_data.php", SaveParameters(), (NetworkData networkData) => {
-				if (networkData.errorCode == 0)
+				if (networkData.errorCode == ErrorCode.None)
 					afterSaved();
 				else
 					GameManager.Instance.ShowNetworkRetryPopup(() => { SendSave(afterSaved); });
